@@ -1,0 +1,9 @@
+using AppKit;
+using CoreGraphics;
+
+namespace ShogidokoroApple
+{
+	internal static class WindowUtil{
+		public static NSWindow MainWindow;
+	}
+}

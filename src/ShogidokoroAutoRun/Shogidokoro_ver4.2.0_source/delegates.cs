@@ -1,0 +1,8 @@
+namespace Shogidokoro
+{
+	public delegate void HumanEngineChangedDelegate();
+
+	public delegate void EngineDeletedDelegate(HumanEngineControl from, int index);
+
+	public delegate void EngineDeletedDelegate2(bool dimOKButton);
+}

@@ -1,0 +1,41 @@
+namespace ShogidokoroMac
+{
+	public enum AddTimeType
+	{
+		None,
+		Byoyomi,
+		Increment
+	}
+
+	public enum DialogResult
+	{
+		None,
+		OK,
+		Cancel,
+		Other
+	}
+
+	public enum DialogType
+	{
+		OpenGame,
+		SaveGame,
+		OpenGameAnalysis,
+		SaveGameAnalysis,
+		SaveImage
+	}
+
+	public enum InfoViewLocation
+	{
+		Engine1Above,
+		SenteAbove,
+		GoteAbove
+	}
+
+	public enum SavePanelType
+	{
+		Game,
+		Position,
+		Analysis,
+		Image
+	}
+}

@@ -1,0 +1,12 @@
+namespace ShogidokoroMac
+{
+
+	public enum KomaType
+	{
+		Kinki,
+		Ryoko,
+		Ichimoji,
+		International,
+		Ichimoji2
+	}
+}

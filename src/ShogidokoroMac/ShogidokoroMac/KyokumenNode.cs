@@ -1,0 +1,11 @@
+namespace ShogidokoroMac
+{
+	public enum AnnotationSymbol
+	{
+		Nothing,
+		Blunder,
+		Mistake,
+		Good,
+		Brilliant
+	}
+}

@@ -1,0 +1,17 @@
+namespace ShogidokoroMac
+{
+	public enum NetworkStatus
+	{
+		BeforeConnect,
+		ConnectSuccess,
+		LoginSuccess,
+		GameSummaryReceived,
+		Playing
+	}
+
+	public enum ProtocolMode
+	{
+		Server,
+		Direct
+	}
+}

@@ -1,0 +1,10 @@
+namespace ShogidokoroMac
+{
+	public enum AnalyzeEngineStatus
+	{
+		BeforeLaunch,
+		Thinking,
+		SentStopAndWaitingBestmove,
+		Idling
+	}
+}

@@ -1,0 +1,12 @@
+namespace ShogidokoroMac
+{
+	public enum EngineStatus
+	{
+		BeforeLaunch,
+		LaunchSuccess,
+		USIOK,
+		ReadyOK,
+		Playing,
+		SendQuit
+	}
+}

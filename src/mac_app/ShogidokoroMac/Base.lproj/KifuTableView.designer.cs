@@ -1,0 +1,11 @@
+using Foundation;
+
+namespace ShogidokoroMac.Base.lproj
+{
+	partial class KifuTableView
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

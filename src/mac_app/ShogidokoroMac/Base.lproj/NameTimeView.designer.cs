@@ -1,0 +1,11 @@
+using Foundation;
+
+namespace ShogidokoroMac.Base.lproj
+{
+	partial class NameTimeView
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}
