@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace ShogidokoroMac.Base.lproj
+namespace Shogidokoro
 {
 	/// <summary>
 	/// 将棋エンジン
@@ -137,7 +137,7 @@ namespace ShogidokoroMac.Base.lproj
 			bool findHash = false;
 			foreach (string optionStr in optionStrList) {
 				USIOption defaultOption = new USIOption(optionStr);
-				if (defaultOption.OptionType == USIOptionType.Unsupported) {
+				if (defaultOption.OptionType == USIOptionType.None) {
 					// 読み込めなかった
 				} else {
 					if (defaultOption.OptionType == USIOptionType.Button) {
@@ -236,7 +236,7 @@ namespace ShogidokoroMac.Base.lproj
 			bool findHash = false;
 			foreach (string optionStr in optionStrList) {
 				USIOption defaultOption = new USIOption(optionStr);
-				if (defaultOption.OptionType == USIOptionType.Unsupported) {
+				if (defaultOption.OptionType == USIOptionType.None) {
 					// 読み込めなかった
 				} else if (defaultOption.OptionType == USIOptionType.Button) {
 					// Button

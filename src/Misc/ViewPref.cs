@@ -1,8 +1,7 @@
 using System;
-using CoreGraphics;
-using AppKit;
+using System.Drawing;
 
-namespace ShogidokoroMac
+namespace Shogidokoro
 {
     public class ViewPref
     {
@@ -10,22 +9,22 @@ namespace ShogidokoroMac
 
         public ViewPref()
         {
-            var screenHeight = (int)NSScreen.MainScreen.Frame.Height;
-            var topMargin = (int)NSApplication.SharedApplication.MainMenu.MenuBarHeight;
-            var appHeight = screenHeight - topMargin;
-
-            MainWindowFrame = new CGRect(20, appHeight - 720, 1024, 700);
             NameTimePanelWidth = 436;
             GraphSplitDistance = 271;
-            DebugWindowFrame = new CGRect(20, 100, 600, 200);
-            TournamentWindowFrame = new CGRect(500, 100, 480, 400);
-            AnalyzeGameWindowFrame = new CGRect(400, 100, 500, 400);
+            DebugWindowLocation = new Point(50, 50);
+            DebugWindowSize = new Size(600, 200);
+            TournamentWindowLocation = new Point(560, 300);
+            TournamentWindowSize = new Size(480, 400);
+            TournamentWindowRounds = 1;
+            AnalyzeGameWindowLocation = new Point(520, 340);
+            AnalyzeGameWindowSize = new Size(500, 400);
             AnalyzeGraphSplitDistance = 121;
-            GameResultWindowFrame = new CGRect(100, appHeight - 350, 920, 300);
+            GameResultWindowLocation = new Point(100, 100);
+            GameResultWindowSize = new Size(920, 300);
             IsGameResultAscend = false;
             SortColumn = 0;
 
-            KifuType = Properties.Resources.Language.Equals("Japanese") ? KifuType.KIF3 : KifuType.UTF8Bom;
+            KifuType = KifuType.KIF;
             GameResultLimitCount = 1000;
             HighlightLastMove = true;
             AnimateMove = true;
@@ -45,16 +44,14 @@ namespace ShogidokoroMac
             KomaType = KomaType.Kinki;
             BoardNum = 0;
             ReplaySpeed = 2;
-            SavedFileEncoding = Portable.Text.Encoding.UTF8;
+            SavedFileEncoding = System.Text.Encoding.UTF8;
+            Language = Properties.Resources.Language;
+            ClearLog = false;
         }
 
         #endregion
 
         #region プロパティ
-
-        public CGRect MainWindowFrame { get; set; }
-
-        public WindowStatus MainWindowStatus { get; set; }
 
         public int NameTimePanelWidth { get; set; }
 
@@ -62,15 +59,25 @@ namespace ShogidokoroMac
 
         public int WindowMaximizedGraphSplitDistance { get; set; }
 
-        public CGRect DebugWindowFrame { get; set; }
+        public Point DebugWindowLocation { get; set; }
 
-        public CGRect TournamentWindowFrame { get; set; }
+        public Size DebugWindowSize { get; set; }
 
-        public CGRect AnalyzeGameWindowFrame { get; set; }
+        public Point TournamentWindowLocation { get; set; }
+
+        public Size TournamentWindowSize { get; set; }
+
+        public int TournamentWindowRounds { get; set; }
+
+        public Point AnalyzeGameWindowLocation { get; set; }
+
+        public Size AnalyzeGameWindowSize { get; set; }
 
         public int AnalyzeGraphSplitDistance { get; set; }
 
-        public CGRect GameResultWindowFrame { get; set; }
+        public Point GameResultWindowLocation { get; set; }
+
+        public Size GameResultWindowSize { get; set; }
 
         public bool IsGameResultAscend { get; set; }
 
@@ -117,6 +124,10 @@ namespace ShogidokoroMac
         public int ReplaySpeed { get; set; }
 
         public System.Text.Encoding SavedFileEncoding { get; set; }
+
+        public string Language { get; set; }
+
+        public bool ClearLog { get; set; }
 
         #endregion
     }

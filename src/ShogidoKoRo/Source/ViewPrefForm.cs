@@ -4,7 +4,6 @@ using System.Text;
 using System.Drawing;
 using System.Media;
 using System.Windows.Forms;
-using ShogidokoroEngine;
 
 namespace Shogidokoro
 {

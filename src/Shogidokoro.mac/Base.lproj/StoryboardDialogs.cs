@@ -215,20 +215,6 @@ namespace ShogidokoroMac.Base.lproj
         }
     }
 
-    public class AutoSavePref
-    {
-        public bool IsAutoSave { get; set; }
-        public string Path { get; set; }
-        public KifuType KifuType { get; set; }
-
-        public AutoSavePref()
-        {
-            IsAutoSave = false;
-            Path = "";
-            KifuType = Resources.Language.Equals("Japanese") ? KifuType.KIF : KifuType.PSN;
-        }
-    }
-
     [Register("GraphViewController")]
     public class GraphViewController : NSViewController
     {

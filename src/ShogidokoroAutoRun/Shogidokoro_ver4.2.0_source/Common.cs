@@ -176,17 +176,10 @@ namespace Shogidokoro
 		Interrupt    // 中断
 	}
 
-	// エンジン情報の対応関係
-	internal enum InfoItem
+	public enum AddTimeType
 	{
-		Time = 0,
-		Depth,
-		Nodes,
-		Score,
-		Bound, 
-		Pv,
-		CurrMove,
-		Nps,
-		HashFull,
-	};
+		None,
+		Byoyomi,
+		Increment
+	}
 }

@@ -58,14 +58,4 @@ namespace ShogidokoroMac.Base.lproj
             }
         }
     }
-
-    public class MakeGamePref
-    {
-        public bool MakeBranch { get; set; }
-
-        public MakeGamePref()
-        {
-            MakeBranch = true;
-        }
-    }
 }

@@ -1,12 +1,5 @@
 namespace ShogidokoroMac
 {
-	public enum AddTimeType
-	{
-		None,
-		Byoyomi,
-		Increment
-	}
-
 	public enum DialogResult
 	{
 		None,

@@ -1,14 +1,10 @@
-namespace ShogidokoroMac{
+namespace Shogidokoro{
 	public class MatchPref{
 		public HumanEngine SenteHumanEngine{get; set;}
 		public HumanEngine GoteHumanEngine{get; set;}
 
-		public StartingPosition StartingPosition{get; set;}
+		public bool ResetPosition{get; set;}
 		public Teaiwari Teaiwari{get; set;}
-
-		public string PositionsFilePath{get; set;}
-		public bool RandomOrder{get; set;}
-		public bool AlternateTurnInEachPosition{get; set;}
 
 		public bool IsSeries{get; set;}
 		public int SeriesGames{get; set;}
@@ -18,12 +14,8 @@ namespace ShogidokoroMac{
 			SenteHumanEngine = new HumanEngine();
 			GoteHumanEngine = new HumanEngine();
 
-			StartingPosition = StartingPosition.Reset;
+			ResetPosition = true;
 			Teaiwari = Teaiwari.Hirate;
-
-			PositionsFilePath = "";
-			RandomOrder = true;
-			AlternateTurnInEachPosition = false;
 
 			IsSeries = false;
 			SeriesGames = 2;
@@ -48,15 +40,12 @@ namespace ShogidokoroMac{
 			matchInfo.HumanEngines[0] = SenteHumanEngine;
 			matchInfo.HumanEngines[1] = GoteHumanEngine;
 
-			matchInfo.StartingPosition = StartingPosition;
-			if(StartingPosition == StartingPosition.Reset){
+			matchInfo.ResetPosition = ResetPosition;
+			if(ResetPosition){
 				matchInfo.Teaiwari = Teaiwari;
 			}
 			else{
 				matchInfo.Teaiwari = Teaiwari.Unknown;
-				if(StartingPosition == StartingPosition.SelectFromFile){
-					PositionFileUtil.SetSfenList(PositionsFilePath, matchInfo.sfenList);
-				}
 			}
 
 			if(IsSeries){

@@ -1,4 +1,4 @@
-namespace ShogidokoroMac.Base.lproj
+namespace Shogidokoro
 {
 	public class AnalyzeGamePref
 	{

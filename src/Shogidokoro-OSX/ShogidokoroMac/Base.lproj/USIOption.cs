@@ -1,17 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace ShogidokoroMac.Base.lproj {
-    public enum USIOptionType {
-        None,
-        Button,
-        Check,
-        Combo,
-        Spin,
-        String,
-        Filename
-    }
-
+namespace Shogidokoro {
     public class USIOption {
         public USIOptionType OptionType { get; set; }
         public string Name { get; set; }

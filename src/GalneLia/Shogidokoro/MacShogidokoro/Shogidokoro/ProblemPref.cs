@@ -1,6 +1,6 @@
 using System;
 
-namespace ShogidokoroMac.Base.lproj
+namespace Shogidokoro
 {
 	/// <summary>
 	/// Problem pref.

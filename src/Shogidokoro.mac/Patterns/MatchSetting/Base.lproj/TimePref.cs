@@ -1,4 +1,4 @@
-namespace ShogidokoroMac.Base.lproj
+namespace Shogidokoro
 {
     public class TimePref
     {
@@ -21,6 +21,11 @@ namespace ShogidokoroMac.Base.lproj
         {
             get;
             set;
+        }
+        public bool IsByoyomi
+        {
+            get { return AddTimeType != AddTimeType.Increment; }
+            set { AddTimeType = value ? AddTimeType.Byoyomi : AddTimeType.Increment; }
         }
 
         public TimePref()

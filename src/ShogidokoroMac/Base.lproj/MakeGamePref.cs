@@ -1,0 +1,12 @@
+namespace Shogidokoro
+{
+    public class MakeGamePref
+    {
+        public bool MakeBranch { get; set; }
+
+        public MakeGamePref()
+        {
+            MakeBranch = true;
+        }
+    }
+}

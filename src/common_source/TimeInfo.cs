@@ -1,0 +1,8 @@
+using System;
+
+namespace Shogidokoro
+{
+    public class TimeInfo
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using Xunit;
+
+namespace Shogidokoro.Tests
+{
+    public class SmokeTests
+    {
+        [Fact]
+        public void EngineNameWithSuffix()
+        {
+            Assert.Equal("AB", new Engine("A", "B", "", "").NameWithSuffix);
+        }
+    }
+}
