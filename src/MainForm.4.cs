@@ -15,7 +15,7 @@ namespace Shogidokoro
         {
             debugForm.AppendLogText("<" + (num + 1) + ":" + line);
 
-            if (processInfo[num].Status == EngineStatus.NotStarted)
+            if (processInfo[num].Status == EngineStatus.BeforeLaunch)
             {
                 processInfo[num].Status = EngineStatus.LaunchSuccess;
             }
@@ -624,8 +624,8 @@ namespace Shogidokoro
                     if (IsEngineMatchWithoutServer())
                     {
                         bool isEnteringKingWin = kyokumen.IsWinByNyugyoku();
-                        SetGameEndInfo(isEnteringKingWin ? EndReason.EnteringKingWin : EndReason.EnteringKingLose);
-                        AddNullMove(isEnteringKingWin ? NullMoveType.EnteringKingWin : NullMoveType.EnteringKingLose);
+                        SetGameEndInfo(isEnteringKingWin ? EndReason.Jishogi : EndReason.IllegalMove);
+                        AddNullMove(isEnteringKingWin ? NullMoveType.JISHOGI : NullMoveType.ILLEGAL_MOVE);
                         commentRichTextBox.Text = isEnteringKingWin ? Resources.EndCommentEnteringKing : Resources.EndCommentEnteringKingIllegal;
                         updateCommentButton_Click(null, null);
                         SaveKifuIfAuto();

@@ -119,7 +119,7 @@ namespace Shogidokoro
 								int currKifuInfoNum = KifuInfoUtil.GetKifuInfoNum(kifuInfoList, kifuInfoList[this.currKifuInfoNum].ParentKifuInfo);
 
 								kifuInfoList.RemoveAt(this.currKifuInfoNum);
-								SetCurrentKifuInfoList(currKifuInfoNum, true, false);
+								SetCurrentKifuInfoList(currKifuInfoNum, true, false, 0, -1);
 
 								onTailOfKifuInfo = false;
 							}
@@ -176,8 +176,8 @@ namespace Shogidokoro
 			if(IsHumanMatchWithoutServer())
 			{
 				bool declSuccess = kyokumen.IsWinByNyugyoku(); // 宣言が成功しているか
-				SetGameEndInfo(declSuccess ? EndReason.Nyugyoku_Win : EndReason.Nyugyoku_Lose);
-				AddNullMove(declSuccess ? NullMoveType.Nyugyoku_Win : NullMoveType.Nyugyoku_Lose);
+				SetGameEndInfo(declSuccess ? EndReason.Jishogi : EndReason.IllegalMove);
+				AddNullMove(declSuccess ? NullMoveType.JISHOGI : NullMoveType.ILLEGAL_MOVE);
 				commentRichTextBox.Text = declSuccess ? Properties.Resources.EndCommentEnteringKing : Properties.Resources.EndCommentEnteringKingIllegal;
 				updateCommentButton_Click(null, null);
 				SaveKifuIfAuto();
@@ -419,7 +419,7 @@ namespace Shogidokoro
 				toolAnalyzeButton.Visible = true;
 
 				byoTimer.Stop();
-				if(analyzeInfo.Status != AnalyzeEngineStatus.Stopped)
+				if(analyzeInfo.Status != AnalyzeEngineStatus.BeforeLaunch)
 				{
 					SendToEngine(0, "quit");
 				}

@@ -59,7 +59,7 @@ namespace Shogidokoro
 				{
 					return;
 				}
-				ClearAllInfo(onlyForCurrPosition: false);
+				ClearAllInfo(clearComment: false);
 				SetCurrFilePath("");
 			}
 			ToggleTurn();
@@ -75,7 +75,7 @@ namespace Shogidokoro
 				{
 					return;
 				}
-				ClearAllInfo(onlyForCurrPosition: false);
+				ClearAllInfo(clearComment: false);
 				SetCurrFilePath("");
 			}
 			kyokumen.RotatePosition();
@@ -159,7 +159,7 @@ namespace Shogidokoro
 			if (matchInfo.ResetPosition)
 			{
 				ClearKifuInfo();
-				byte turn = ((matchInfo.Teaiwari == Teaiwari.Even) ? (byte)16 : (byte)32);
+				byte turn = ((matchInfo.Teaiwari == Teaiwari.Hirate) ? (byte)16 : (byte)32);
 				kyokumen = new Kyokumen(Haichi.Ban[(int)matchInfo.Teaiwari], turn);
 				InitializeBoard();
 				graphControl.Init(turn);
@@ -180,7 +180,7 @@ namespace Shogidokoro
 				}
 				else
 				{
-					RemoveRangeKyokumen(nextTesu, changeCurrKyokumenList: true, isClear: true);
+					RemoveRangeKyokumen(nextTesu, deleteList: true, selectLast: true);
 				}
 				if (matchInfo.MatchType == MatchType.HumanToHuman)
 				{
@@ -227,7 +227,7 @@ namespace Shogidokoro
 				goteNameLabel.Text = matchInfo.HumanEngines[1].Engine.NameWithSuffix;
 			}
 			seriesInfo = new SeriesInfo(senteNameLabel.Text, goteNameLabel.Text);
-			SetSeriesLabel(updateParams: false);
+			SetSeriesLabel(isInterrupted: false);
 			if (matchInfo.MatchType == MatchType.HumanToHuman)
 			{
 				infoViewControl[0].ClearAllInfo();
@@ -350,7 +350,7 @@ namespace Shogidokoro
 				infoViewPanel2.Hide();
 				ChangeInfoViewSize();
 			}
-			ReadyNextMatch(ready: false);
+			ReadyNextMatch(resetAll: false);
 			analyzeGameResultForm.ClearAllInfo();
 			sendSetOption = true;
 			KillProcessIfAlive();
@@ -490,7 +490,7 @@ namespace Shogidokoro
 				{
 					startTesu = tesu;
 				}
-				RemoveRangeKyokumen(startTesu, changeCurrKyokumenList: true, isClear: true);
+				RemoveRangeKyokumen(startTesu, deleteList: true, selectLast: true);
 				seriesLabel.Text = "";
 				infoViewControl[0].ClearAllInfo();
 				infoViewControl[1].ClearAllInfo();
@@ -603,7 +603,7 @@ namespace Shogidokoro
 				MessageBox.Show(Resources.NoTargetFile, Resources.ConsecutiveProblem, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 				return;
 			}
-			problemInfo = new ProblemInfo(isTsume: false, paths);
+			problemInfo = new ProblemInfo(show: false, paths);
 			limitTime = (problemPref.IsInfinite ? 0 : problemPref.LimitTime);
 			problemInfo.SearchPath = problemPref.SearchPath;
 			problemInfo.MakeConsecutiveMessageHeader(problemPref.Engine.NameWithSuffix, limitTime, problemPref.SavedType);
@@ -849,7 +849,7 @@ namespace Shogidokoro
 				{
 					if (tesu == moveList.Count)
 					{
-						AddNullMove(NullMoveType.TORYO, 0, changeCurrKyokumenList: false);
+						AddNullMove(NullMoveType.TORYO, 0, redrawTimeInfo: false);
 					}
 					else
 					{
@@ -858,7 +858,7 @@ namespace Shogidokoro
 						int sameKifuInfoNum = KifuInfoUtil.GetSameKifuInfoNum(kifuInfoList, kifuInfoList[currKifuInfoNum], startTesu, nullMove);
 						if (sameKifuInfoNum != -1)
 						{
-							SetCurrentKifuInfoList(sameKifuInfoNum, goParent: true, pushChild: false, 1, 0);
+							SetCurrentKifuInfoList(sameKifuInfoNum, redrawKifuListBox: true, selectPrevIfNullMoveIsLast: false, 1, 0);
 						}
 						else
 						{
@@ -866,8 +866,8 @@ namespace Shogidokoro
 							currKifuInfoNum = KifuInfoUtil.GetNewKifuInfoNum(kifuInfoList, currKifuInfoNum, startTesu);
 							kifuInfoList.Insert(currKifuInfoNum, kifuInfo);
 							kifuInfo.ApplyTo(ref kyokumenList, ref moveList, ref timeList);
-							RemoveRangeKyokumen(startTesu, changeCurrKyokumenList: false, isClear: false);
-							AddNullMove(NullMoveType.TORYO, 0, changeCurrKyokumenList: false);
+							RemoveRangeKyokumen(startTesu, deleteList: false, selectLast: false);
+							AddNullMove(NullMoveType.TORYO, 0, redrawTimeInfo: false);
 							string item = (string)kifuListBox.Items[kifuListBox.Items.Count - 1];
 							item += "*";
 							kifuListBox.Items[kifuListBox.Items.Count - 1] = item;
@@ -878,7 +878,7 @@ namespace Shogidokoro
 				}
 				else
 				{
-					AddNullMove(NullMoveType.TORYO, 0, changeCurrKyokumenList: false);
+					AddNullMove(NullMoveType.TORYO, 0, redrawTimeInfo: false);
 					isSelectedIndexChangeable = true;
 					kifuListBox.SelectedIndex = kifuListBox.Items.Count - 1;
 				}

@@ -125,7 +125,7 @@ namespace Shogidokoro
                 {
                     SetGameEndInfo(EndReason.IllegalAction);
                     AddNullMove(NullMoveType.ILLEGAL_ACTION);
-                    string sideText = processInfo[animationInfo.IllegalActionProcessNum].WhichSide == Piece.SENTE ? "Sente" : "Gote";
+                    string sideText = processInfo[animationInfo.IllegalActionProcessNum].WhichSide == Koma.SENTE ? "Sente" : "Gote";
                     commentRichTextBox.Text = string.Format(illegalActionStr, sideText, animationInfo.IllegalActionStr);
                     updateCommentButton_Click(null, null);
 
@@ -527,13 +527,13 @@ namespace Shogidokoro
             {
                 if (processInfo[i] != null)
                 {
-                    if ((matchInfo.EndStatus == EndStatus.WinSente && processInfo[i].WhichSide == Piece.SENTE) ||
-                        (matchInfo.EndStatus == EndStatus.WinGote && processInfo[i].WhichSide == Piece.GOTE))
+                    if ((matchInfo.EndStatus == EndStatus.WinSente && processInfo[i].WhichSide == Koma.SENTE) ||
+                        (matchInfo.EndStatus == EndStatus.WinGote && processInfo[i].WhichSide == Koma.GOTE))
                     {
                         SendToEngine(i, "gameover win");
                     }
-                    else if ((matchInfo.EndStatus == EndStatus.WinSente && processInfo[i].WhichSide == Piece.GOTE) ||
-                             (matchInfo.EndStatus == EndStatus.WinGote && processInfo[i].WhichSide == Piece.SENTE))
+                    else if ((matchInfo.EndStatus == EndStatus.WinSente && processInfo[i].WhichSide == Koma.GOTE) ||
+                             (matchInfo.EndStatus == EndStatus.WinGote && processInfo[i].WhichSide == Koma.SENTE))
                     {
                         SendToEngine(i, "gameover lose");
                     }
@@ -578,7 +578,7 @@ namespace Shogidokoro
                                 }
                                 else if (j <= i)
                                 {
-                                    EndStatus status = sikoFlag == Piece.SENTE ? EndStatus.WinSente : EndStatus.WinGote;
+                                    EndStatus status = sikoFlag == Koma.SENTE ? EndStatus.WinSente : EndStatus.WinGote;
                                     SetGameEndInfoOuteSennichite(status);
                                     return;
                                 }
@@ -594,7 +594,7 @@ namespace Shogidokoro
                                 }
                                 else if (j <= i + 1)
                                 {
-                                    EndStatus status = sikoFlag == Piece.SENTE ? EndStatus.WinGote : EndStatus.WinSente;
+                                    EndStatus status = sikoFlag == Koma.SENTE ? EndStatus.WinGote : EndStatus.WinSente;
                                     SetGameEndInfoOuteSennichite(status);
                                     return;
                                 }
@@ -915,7 +915,7 @@ namespace Shogidokoro
 
             ClearKifuInfo();
 
-            byte turn = (matchInfo.Teaiwari == Teaiwari.Hirate) ? Piece.SENTE : Piece.GOTE;
+            byte turn = (matchInfo.Teaiwari == Teaiwari.Hirate) ? Koma.SENTE : Koma.GOTE;
             kyokumen = new Kyokumen(Haichi.Ban[(int)matchInfo.Teaiwari], turn); // reset
 
             InitializeBoard();

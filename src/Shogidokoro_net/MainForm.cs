@@ -355,7 +355,7 @@ public partial class MainForm : Form {
         //自エンジンを上側にする場合
         Point senteLocation = this.infoViewPanel1.Top < this.infoViewPanel2.Top ? this.infoViewPanel1.Location : this.infoViewPanel2.Location;
         Point goteLocation = this.infoViewPanel1.Top > this.infoViewPanel2.Top ? this.infoViewPanel1.Location : this.infoViewPanel2.Location;
-        if (viewPref.InfoViewLocation == InfoViewLocation.SameAsEngine && this.infoViewPanel1.Top > this.infoViewPanel2.Top) {
+        if (viewPref.InfoViewLocation == InfoViewLocation.Engine1Above && this.infoViewPanel1.Top > this.infoViewPanel2.Top) {
             this.infoViewPanel1.Location = senteLocation;
             this.infoViewPanel2.Location = goteLocation;
         }

@@ -91,19 +91,63 @@ namespace Shogidokoro {
         public string ClientName { get; set; }
 
         /// <summary>
-        /// 持ち時間
+        /// 持ち時間 (先手の持ち時間を返し、設定すると両者に同じ時間を設定する)
         /// </summary>
-        public int AvailableTime { get; set; }
+        public int AvailableTime {
+            get { return SenteAvailableTime; }
+            set { SenteAvailableTime = value; GoteAvailableTime = value; }
+        }
 
         /// <summary>
-        /// 秒読み時間
+        /// 秒読み時間 (先手の秒読み時間を返し、設定すると両者に同じ時間を設定する)
         /// </summary>
-        public int ByoyomiTime { get; set; }
+        public int ByoyomiTime {
+            get { return SenteByoyomiTime; }
+            set { SenteByoyomiTime = value; GoteByoyomiTime = value; }
+        }
 
         /// <summary>
-        /// フィッシャールールの時間
+        /// フィッシャールールの時間 (先手の増加時間を返し、設定すると両者に同じ時間を設定する)
         /// </summary>
-        public int IncrementTime { get; set; }
+        public int IncrementTime {
+            get { return SenteIncrementTime; }
+            set { SenteIncrementTime = value; GoteIncrementTime = value; }
+        }
+
+        /// <summary>
+        /// 先手の持ち時間
+        /// </summary>
+        public int SenteAvailableTime { get; set; }
+
+        /// <summary>
+        /// 後手の持ち時間
+        /// </summary>
+        public int GoteAvailableTime { get; set; }
+
+        /// <summary>
+        /// 先手の秒読み時間
+        /// </summary>
+        public int SenteByoyomiTime { get; set; }
+
+        /// <summary>
+        /// 後手の秒読み時間
+        /// </summary>
+        public int GoteByoyomiTime { get; set; }
+
+        /// <summary>
+        /// 先手の増加時間
+        /// </summary>
+        public int SenteIncrementTime { get; set; }
+
+        /// <summary>
+        /// 後手の増加時間
+        /// </summary>
+        public int GoteIncrementTime { get; set; }
+
+        /// <summary>
+        /// 加算時間の種類
+        /// </summary>
+        public AddTimeType AddTimeType { get; set; }
 
         /// <summary>
         /// 1手の最小消費時間
@@ -154,6 +198,7 @@ namespace Shogidokoro {
             AvailableTime = 0;
             ByoyomiTime = 0;
             IncrementTime = 0;
+            AddTimeType = AddTimeType.None;
             LeastTimePerMove = 0;
             RoundUpTime = false;
 

@@ -30,6 +30,6 @@ namespace Shogidokoro {
 		/// <summary>
 		/// 将棋所サイトURL
 		/// </summary>
-		public static readonly string ShogidokoroURL = "https://shogidokoro.example/";
+		public static readonly string ShogidokoroURL = System.Configuration.ConfigurationManager.AppSettings["ShogidokoroURL"] ?? "https://shogidokoro.example/";
 	}
 }

@@ -953,7 +953,7 @@ namespace Shogidokoro
                 }
 
                 // USI オプションウィンドウを開き、設定を受け取る
-                List<string> modOptionStrList = engine.MakeOptionList(optionStrList);
+                List<USIOption> modOptionStrList = engine.MakeOptionList(optionStrList);
                 using (USIOptionForm usiOptionForm = new USIOptionForm(modOptionStrList,
                     process, engine))
                 {

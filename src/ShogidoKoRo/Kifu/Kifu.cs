@@ -344,7 +344,7 @@ namespace Shogidokoro
                     return true;
                 }
                 
-                this.kyokumen.ParseMochigomaKIF(line, (byte)Player.Sente);
+                this.kyokumen.ParseMochigomaKIF(line, (byte)Koma.SENTE);
 				
 				this.InitializeBoard();
             }
@@ -355,7 +355,7 @@ namespace Shogidokoro
                     return true;
                 }
                 
-                this.kyokumen.ParseMochigomaKIF(line, (byte)Player.Gote);
+                this.kyokumen.ParseMochigomaKIF(line, (byte)Koma.GOTE);
             }
             else if (line.StartsWith("手合割："))
             {
@@ -371,31 +371,31 @@ namespace Shogidokoro
                     teaiKyokumen = new Kyokumen();
                 }
                 else if (teai.Equals("香落ち")) {
-                    teaiKyokumen = new Kyokumen(Haichi.Kyoochi, (byte)Player.Gote);
+                    teaiKyokumen = new Kyokumen(Haichi.Kyoochi, (byte)Koma.GOTE);
                 }
                 else if (teai.Equals("角落ち")) {
-                    teaiKyokumen = new Kyokumen(Haichi.Kakuochi, (byte)Player.Gote);
+                    teaiKyokumen = new Kyokumen(Haichi.Kakuochi, (byte)Koma.GOTE);
                 }
                 else if (teai.Equals("飛車落ち")) {
-                    teaiKyokumen = new Kyokumen(Haichi.Hishaochi, (byte)Player.Gote);
+                    teaiKyokumen = new Kyokumen(Haichi.Hishaochi, (byte)Koma.GOTE);
                 }
                 else if (teai.Equals("飛香落ち")) {
-                    teaiKyokumen = new Kyokumen(Haichi.Hikyoochi, (byte)Player.Gote);
+                    teaiKyokumen = new Kyokumen(Haichi.Hikyoochi, (byte)Koma.GOTE);
                 }
                 else if (teai.Equals("二枚落ち")) {
-                    teaiKyokumen = new Kyokumen(Haichi.Nimaiochi, (byte)Player.Gote);
+                    teaiKyokumen = new Kyokumen(Haichi.Nimaiochi, (byte)Koma.GOTE);
                 }
                 else if (teai.Equals("四枚落ち")) {
-                    teaiKyokumen = new Kyokumen(Haichi.Yonmaiochi, (byte)Player.Gote);
+                    teaiKyokumen = new Kyokumen(Haichi.Yonmaiochi, (byte)Koma.GOTE);
                 }
                 else if (teai.Equals("六枚落ち")) {
-                    teaiKyokumen = new Kyokumen(Haichi.Rokumaiochi, (byte)Player.Gote);
+                    teaiKyokumen = new Kyokumen(Haichi.Rokumaiochi, (byte)Koma.GOTE);
                 }
                 else if (teai.Equals("八枚落ち")) {
-                    teaiKyokumen = new Kyokumen(Haichi.Hachimaiochi, (byte)Player.Gote);
+                    teaiKyokumen = new Kyokumen(Haichi.Hachimaiochi, (byte)Koma.GOTE);
                 }
                 else if (teai.Equals("十枚落ち")) {
-                    teaiKyokumen = new Kyokumen(Haichi.Jumaiochi, (byte)Player.Gote);
+                    teaiKyokumen = new Kyokumen(Haichi.Jumaiochi, (byte)Koma.GOTE);
                 }
                 
                 if (teaiKyokumen != null)
@@ -432,11 +432,11 @@ namespace Shogidokoro
 
                 if (line.Equals("後手番") || line.Equals("上手番"))
                 {
-                    this.kyokumen.Turn = (byte)Player.Gote;
+                    this.kyokumen.Turn = (byte)Koma.GOTE;
                 }
                 else
                 {
-                    this.kyokumen.Turn = (byte)Player.Sente;
+                    this.kyokumen.Turn = (byte)Koma.SENTE;
                 }
 
                 string prevComment = null;
@@ -610,8 +610,8 @@ namespace Shogidokoro
                     eachMove = line.Substring(curIndex);
                 }
 
-                if ((this.kyokumen.Turn == (byte)Player.Sente && eachMove.StartsWith("△"))
-                    || (this.kyokumen.Turn == (byte)Player.Gote && eachMove.StartsWith("▲")))
+                if ((this.kyokumen.Turn == (byte)Koma.SENTE && eachMove.StartsWith("△"))
+                    || (this.kyokumen.Turn == (byte)Koma.GOTE && eachMove.StartsWith("▲")))
                 {
                     //棋譜解析の変化でなければ直前のコンピューターの手を戻してリトライ
                     if (this.moveList.Count > 0 || prevK == null)
@@ -1035,11 +1035,11 @@ namespace Shogidokoro
 
                     if (line.StartsWith("P+"))
                     {
-                        this.kyokumen.ParseMochigomaCSA(line, (byte)Player.Sente);
+                        this.kyokumen.ParseMochigomaCSA(line, (byte)Koma.SENTE);
                     }
                     else if (line.StartsWith("P-"))
                     {
-                        this.kyokumen.ParseMochigomaCSA(line, (byte)Player.Gote);
+                        this.kyokumen.ParseMochigomaCSA(line, (byte)Koma.GOTE);
                     }
                     else
                     {
@@ -1060,7 +1060,7 @@ namespace Shogidokoro
                 {
                     if (this.moveList.Count == 0)
                     {
-                        this.kyokumen.Turn = line.Equals("+") ? (byte)Player.Sente : (byte)Player.Gote;
+                        this.kyokumen.Turn = line.Equals("+") ? (byte)Koma.SENTE : (byte)Koma.GOTE;
                         this.InitializeBoard();
                     }
                 }
@@ -1074,7 +1074,7 @@ namespace Shogidokoro
                     if (this.kyokumenList.Count == 0)
                     {
                         this.kyokumen.Turn = line.StartsWith("+")
-                            ? (byte)Player.Sente : (byte)Player.Gote;
+                            ? (byte)Koma.SENTE : (byte)Koma.GOTE;
 
                         this.InitializeBoard();
                     }

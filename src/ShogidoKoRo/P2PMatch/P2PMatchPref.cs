@@ -27,7 +27,7 @@ namespace Shogidokoro
         }
         public void SetToMatchInfo(MatchInfo matchInfo)
         {
-            if (HumanEngine.PlayerType == ePlayerType.Human)
+            if (HumanEngine.PlayerType == PlayerType.Human)
             {
                 matchInfo.MatchType = MatchType.HumanToNetwork;
             }

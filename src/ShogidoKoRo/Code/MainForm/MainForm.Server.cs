@@ -111,14 +111,14 @@ namespace Shogidokoro {
                         matchInfo.SentePlayerType = PlayerType.Human;
                     } else if (matchInfo.MatchType == MatchType.EngineToNetwork) {
                         if (matchInfo.IsP2P && matchInfo.CurrGameIndex == 2) {
-                            if (processInfo[0].WhichSide == Turn.Sente) {
+                            if (processInfo[0].WhichSide == Koma.SENTE) {
                                 // P2Pクライアントは先手番からスタートし（先後交替）、変化している。
                                 matchInfo.AlternateTurn = false;
                             }
                         }
                         matchInfo.SentePlayerType = PlayerType.Engine;
-                        processInfo[0].WhichSide = Turn.Sente;
-                        infoViewControl[0].SetEngineName(matchInfo.HumanEngines[0].Engine.NameWithSuffix, Turn.Sente);
+                        processInfo[0].WhichSide = Koma.SENTE;
+                        infoViewControl[0].SetEngineName(matchInfo.HumanEngines[0].Engine.NameWithSuffix, Koma.SENTE);
                     }
                     matchInfo.GotePlayerType = PlayerType.Network;
                 } else if (your_turn.Equals("-")) {
@@ -126,13 +126,13 @@ namespace Shogidokoro {
                         matchInfo.GotePlayerType = PlayerType.Human;
                     } else if (matchInfo.MatchType == MatchType.EngineToNetwork) {
                         if (matchInfo.IsP2P && matchInfo.CurrGameIndex == 2) {
-                            if (processInfo[0].WhichSide == Turn.Gote) {
+                            if (processInfo[0].WhichSide == Koma.GOTE) {
                                 matchInfo.AlternateTurn = false;
                             }
                         }
                         matchInfo.GotePlayerType = PlayerType.Engine;
-                        processInfo[0].WhichSide = Turn.Gote;
-                        infoViewControl[0].SetEngineName(matchInfo.HumanEngines[0].Engine.NameWithSuffix, Turn.Gote);
+                        processInfo[0].WhichSide = Koma.GOTE;
+                        infoViewControl[0].SetEngineName(matchInfo.HumanEngines[0].Engine.NameWithSuffix, Koma.GOTE);
                     }
                     matchInfo.SentePlayerType = PlayerType.Network;
                 }
@@ -181,9 +181,9 @@ namespace Shogidokoro {
                 // Do nothing.
             } else if (line.StartsWith("P") == true) {
                 if (line.StartsWith("P+") == true) {
-                    kyokumen.ParseMochigomaCSA(line, Turn.Sente);
+                    kyokumen.ParseMochigomaCSA(line, Koma.SENTE);
                 } else if (line.StartsWith("P-") == true) {
-                    kyokumen.ParseMochigomaCSA(line, Turn.Gote);
+                    kyokumen.ParseMochigomaCSA(line, Koma.GOTE);
                 } else {
                     kyokumen.ParseDanCSA(line);
                 }
@@ -290,7 +290,7 @@ namespace Shogidokoro {
                     SendToEngine(0, "usinewgame");
                     if (processInfo[0].WhichSide == kyokumen.Turn) {
                         AddMoveToPositionCmdStr();
-                        SendPositionAndGo(0);
+                        SendPositionAndGo(0, "");
                     }
                 }
                 if (matchInfo.IsFloodgate) {
@@ -300,7 +300,7 @@ namespace Shogidokoro {
                 matchInfo.StartTime = DateTime.Now;
             } else if (line.Equals("+") || line.Equals("-")) {
                 if (line.Equals("-")) {
-                    kyokumen.Turn = Turn.Gote;
+                    kyokumen.Turn = Koma.GOTE;
                 }
                 if (kyokumen.Equals(new Kyokumen()) == false) {
                     kyokumen.Init();
@@ -432,8 +432,8 @@ namespace Shogidokoro {
                                     }
                                     processInfo[0].PonderStr = "";
                                 } else {
-                                    infoViewControl[0].ClearCurrentInfoAndList();
-                                    SendPositionAndGo(0);
+                                    infoViewControl[0].ClearCurrentInfoAndList(true);
+                                    SendPositionAndGo(0, "");
                                 }
                             } else {
                                 // engineが着手した場合
@@ -529,8 +529,8 @@ namespace Shogidokoro {
             } else if (line.StartsWith("%KACHI")) {
                 if (matchInfo.IsP2P) {
                     bool isWinner = kyokumen.IsWinByNyugyoku();
-                    SetGameEndInfo(isWinner ? EndReason.EnteringKing : EndReason.EnteringKingIllegal);
-                    AddNullMove(isWinner ? NullMoveType.ENTERING_KING : NullMoveType.ENTERING_KING_ILLEGAL);
+                    SetGameEndInfo(isWinner ? EndReason.Jishogi : EndReason.IllegalMove);
+                    AddNullMove(isWinner ? NullMoveType.JISHOGI : NullMoveType.ILLEGAL_MOVE);
                     commentRichTextBox.Text = isWinner ? 
                         Resources.EndCommentEnteringKing : Resources.EndCommentEnteringKingIllegal;
                     updateCommentButton_Click(null, null);
@@ -588,8 +588,8 @@ namespace Shogidokoro {
                 }
             } else if (line.StartsWith("%+ILLEGAL_ACTION") || line.StartsWith("%-ILLEGAL_ACTION")) {
                 // 反則
-                if ((matchInfo.SentePlayerType == PlayerType.Network && kyokumen.Turn == Turn.Gote) ||
-                    (matchInfo.GotePlayerType == PlayerType.Network && kyokumen.Turn == Turn.Sente)) {
+                if ((matchInfo.SentePlayerType == PlayerType.Network && kyokumen.Turn == Koma.GOTE) ||
+                    (matchInfo.GotePlayerType == PlayerType.Network && kyokumen.Turn == Koma.SENTE)) {
                     // 自分が負け
                     if (matchInfo.MatchType == MatchType.HumanToNetwork && IsKomaMovingWithMouse()) {
                         StopMovingKomaWithMouse();
@@ -654,10 +654,10 @@ namespace Shogidokoro {
                 if (line.StartsWith("#WIN") || line.StartsWith("#LOSE")) {
                     if (line.StartsWith("#WIN")) {
                         matchInfo.EndStatus = matchInfo.SentePlayerType == PlayerType.Network ?
-                            EndStatus.GoteWin : EndStatus.SenteWin;
+                            EndStatus.WinGote : EndStatus.WinSente;
                     } else {
                         matchInfo.EndStatus = matchInfo.SentePlayerType == PlayerType.Network ?
-                            EndStatus.SenteWin : EndStatus.GoteWin;
+                            EndStatus.WinSente : EndStatus.WinGote;
                     }
                     string winString = KomaochiUtil.GetWinString(kyokumenList[0], matchInfo.EndStatus);
                     if (matchInfo.EndReason == EndReason.OuteSennichite) {

@@ -119,7 +119,7 @@ namespace Shogidokoro
 			IsBOD = false;
 			IsPSN = false;
 			SavedType = (
-				Properties.Resources.Language.Equals("Japanese") ? KifuType.KIF : KifuType.BOD
+				Properties.Resources.Language.Equals("Japanese") ? KifuType.KIF : KifuType.PSN
 			);
 			DontOverwrite = false;
 		}

@@ -564,6 +564,18 @@ namespace Shogidokoro.Properties {
             }
         }
         
+        internal static string ExeNameChanged {
+            get {
+                return ResourceManager.GetString("ExeNameChanged", resourceCulture);
+            }
+        }
+        
+        internal static string FailedToUpdate {
+            get {
+                return ResourceManager.GetString("FailedToUpdate", resourceCulture);
+            }
+        }
+        
         internal static string FileHasNoContent {
             get {
                 return ResourceManager.GetString("FileHasNoContent", resourceCulture);
@@ -1390,6 +1402,12 @@ namespace Shogidokoro.Properties {
         internal static string TimeAndIncrementZeroNotAllowed {
             get {
                 return ResourceManager.GetString("TimeAndIncrementZeroNotAllowed", resourceCulture);
+            }
+        }
+        
+        internal static string TimeCannotBeSetZero {
+            get {
+                return ResourceManager.GetString("TimeCannotBeSetZero", resourceCulture);
             }
         }
         
