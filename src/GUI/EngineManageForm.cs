@@ -384,7 +384,7 @@ namespace Shogidokoro
                 Label infoLabel = new Label();
                 infoLabel.Text = info;
                 infoLabel.Location = new Point(12, 12);
-                infoLabel.Size = new Size(320, 16);
+                infoLabel.Size = new Size(320, 20);
                 TextBox suffixTextBox = new TextBox();
                 suffixTextBox.Text = suffix;
                 suffixTextBox.Location = new Point(12, 36);
@@ -477,7 +477,7 @@ namespace Shogidokoro
             // 
             this.suffixLabel.Location = new Point(12, 268);
             this.suffixLabel.Name = "suffixLabel";
-            this.suffixLabel.Size = new Size(320, 16);
+            this.suffixLabel.Size = new Size(320, 20);
             this.suffixLabel.Text = string.Format(Resources.EngineSuffix, "");
             // 
             // addButton
@@ -532,7 +532,7 @@ namespace Shogidokoro
             // 
             this.registerLabel.Location = new Point(12, 296);
             this.registerLabel.Name = "registerLabel";
-            this.registerLabel.Size = new Size(180, 16);
+            this.registerLabel.Size = new Size(180, 20);
             this.registerLabel.Text = "エンジンを登録しています...";
             this.registerLabel.Visible = false;
             // 
@@ -540,7 +540,7 @@ namespace Shogidokoro
             // 
             this.timerLabel.Location = new Point(196, 296);
             this.timerLabel.Name = "timerLabel";
-            this.timerLabel.Size = new Size(50, 16);
+            this.timerLabel.Size = new Size(50, 20);
             this.timerLabel.Text = "00:00";
             this.timerLabel.Visible = false;
             // 

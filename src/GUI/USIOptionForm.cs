@@ -101,8 +101,8 @@ namespace Shogidokoro
                     Button button = new Button();
                     button.Name = option.Name;
                     button.Text = text;
-                    button.Location = new Point(8, 3);
-                    button.Size = new Size(OptionWidth - 16, 24);
+                    button.Location = new Point(8, 2);
+                    button.Size = new Size(OptionWidth - 16, 25);
                     string optionName = option.Name;
                     button.Click += (s, e) =>
                     {
@@ -128,8 +128,8 @@ namespace Shogidokoro
                 {
                     Label label = new Label();
                     label.Text = text;
-                    label.Location = new Point(8, 8);
-                    label.Size = new Size(130, 16);
+                    label.Location = new Point(8, 6);
+                    label.Size = new Size(130, 20);
                     panel.Controls.Add(label);
 
                     if (option.OptionType == USIOptionType.Spin)
@@ -182,8 +182,8 @@ namespace Shogidokoro
                             textBox.Size = new Size(OptionWidth * 2 - 230, 20);
                             Button button = new Button();
                             button.Text = "参照...";
-                            button.Location = new Point(OptionWidth * 2 - 85, 3);
-                            button.Size = new Size(75, 24);
+                            button.Location = new Point(OptionWidth * 2 - 85, 2);
+                            button.Size = new Size(75, 25);
                             button.Click += (s, e) =>
                             {
                                 using (OpenFileDialog dialog = new OpenFileDialog())
@@ -285,18 +285,18 @@ namespace Shogidokoro
             // 
             // usiHashLabel
             // 
-            this.usiHashLabel.Location = new Point(308, 15);
+            this.usiHashLabel.Location = new Point(300, 14);
             this.usiHashLabel.Name = "usiHashLabel";
-            this.usiHashLabel.Size = new Size(130, 16);
+            this.usiHashLabel.Size = new Size(160, 20);
             this.usiHashLabel.Text = "ハッシュ(MB) (USI_Hash)";
             // 
             // usiHashUpDown
             // 
-            this.usiHashUpDown.Location = new Point(440, 12);
+            this.usiHashUpDown.Location = new Point(460, 12);
             this.usiHashUpDown.Maximum = 99999999;
             this.usiHashUpDown.Minimum = 1;
             this.usiHashUpDown.Name = "usiHashUpDown";
-            this.usiHashUpDown.Size = new Size(150, 20);
+            this.usiHashUpDown.Size = new Size(130, 20);
             this.usiHashUpDown.Value = 256;
             // 
             // optionPanel
