@@ -94,6 +94,29 @@ namespace Shogidokoro
 					OpenGameAnalysis(args[1]);
 				}
 			}
+
+			CheckUpdateAsync();
+		}
+
+		private async void CheckUpdateAsync()
+		{
+			// 起動時に最新版があれば更新ダイアログを出す
+			string newVersionStr = await UpdateUtil.GetVersionAsync();
+			if (String.IsNullOrEmpty(newVersionStr) || !VersionUtil.GreaterThan(newVersionStr, VersionUtil.GetVersionString()))
+				return;
+
+			if (boardMode != BoardMode.Normal || !Visible || openFileDialog.Tag != null || saveFileDialog.Tag != null)
+				return;
+			foreach (Form form in Application.OpenForms) {
+				if (form.Modal) return;
+			}
+
+			using (UpdateForm updateForm = new UpdateForm(newVersionStr)) {
+				if (updateForm.ShowDialog(this) == DialogResult.OK && updateForm.BatchFilePath != null) {
+					Process.Start(new ProcessStartInfo(updateForm.BatchFilePath) { WorkingDirectory = Path.GetDirectoryName(updateForm.BatchFilePath) });
+					Close();
+				}
+			}
 		}
 
 		private void MainForm_SizeChanged(object sender, EventArgs e)
