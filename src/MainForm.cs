@@ -311,7 +311,7 @@ namespace Shogidokoro
 					problemInfo.AddFinishDate(true);
 					string consecutivePath = Path.Combine(problemPref.SearchPath, (DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".txt"));
 					File.WriteAllText(consecutivePath, problemInfo.ConsecutiveMessage, viewPref.SavedFileEncoding);
-					Process.Start(consecutivePath);
+					try { Process.Start(consecutivePath); } catch(System.ComponentModel.Win32Exception) { } // 開くアプリがない環境では開かない
 				}
 			}
 			else if(boardMode == BoardMode.Analyze)

@@ -830,7 +830,7 @@ namespace Shogidokoro
                 problemInfo.AddFinishDate(false);
                 string consecutiveFilePath = Path.Combine(problemPref.SearchPath, DateTime.Now.ToString("yyyyMMdd_HHmmss")) + ".txt";
                 File.WriteAllText(consecutiveFilePath, problemInfo.ConsecutiveMessage, viewPref.SavedFileEncoding);
-                Process.Start(consecutiveFilePath);
+                try { Process.Start(consecutiveFilePath); } catch (System.ComponentModel.Win32Exception) { } // 開くアプリがない環境では開かない
             }
         }
 

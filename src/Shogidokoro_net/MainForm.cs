@@ -138,7 +138,7 @@ public partial class MainForm : Form {
             //結果を日時名のテキストファイルに書き出して開く
             string outFilePath = Path.Combine(problemPref.SearchPath, DateTime.Now.ToString("yyyyMMdd_HHmmss")) + ".txt";
             File.WriteAllText(outFilePath, problemInfo.ConsecutiveMessage, viewPref.SavedFileEncoding);
-            Process.Start(outFilePath);
+            try { Process.Start(outFilePath); } catch (System.ComponentModel.Win32Exception) { } // 開くアプリがない環境では開かない
 
             return;
         }
