@@ -716,7 +716,7 @@ namespace Shogidokoro
                 }
                 else
                 {
-                    Clipboard.SetImage(image);
+                    Clipboard.SetImage(new Bitmap(image)); // Mono は貼り付け時に画像を読むので、破棄しない複製を渡す
                 }
             }
             finally
@@ -741,7 +741,7 @@ namespace Shogidokoro
                 }
                 else
                 {
-                    Clipboard.SetImage(image);
+                    Clipboard.SetImage(new Bitmap(image)); // Mono は貼り付け時に画像を読むので、破棄しない複製を渡す
                 }
             }
             finally
