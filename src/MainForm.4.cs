@@ -40,7 +40,7 @@ namespace Shogidokoro
                                 senteNameLabel.Text = processInfo[num].Engine.NameWithSuffix;
                                 seriesInfo.SenteName = processInfo[num].Engine.NameWithSuffix;
                                 infoViewControl[num].SetEngineName(processInfo[num].Engine.NameWithSuffix, 16);
-                                if (matchInfo.MatchType == MatchType.EngineToEngine && processInfo[num].Engine.Path.Equals(processInfo[1 - num].Engine.Path))
+                                if (matchInfo.MatchType == MatchType.EngineToEngine && processInfo[num].Engine.Path.Equals(processInfo[1 - num].Engine.Path) && processInfo[num].Engine.Suffix.Equals(processInfo[1 - num].Engine.Suffix))
                                 {
                                     goteNameLabel.Text = processInfo[num].Engine.NameWithSuffix;
                                     seriesInfo.GoteName = processInfo[num].Engine.NameWithSuffix;
@@ -52,7 +52,7 @@ namespace Shogidokoro
                                 goteNameLabel.Text = processInfo[num].Engine.NameWithSuffix;
                                 seriesInfo.GoteName = processInfo[num].Engine.NameWithSuffix;
                                 infoViewControl[num].SetEngineName(processInfo[num].Engine.NameWithSuffix, 32);
-                                if (matchInfo.MatchType == MatchType.EngineToEngine && processInfo[num].Engine.Path.Equals(processInfo[1 - num].Engine.Path))
+                                if (matchInfo.MatchType == MatchType.EngineToEngine && processInfo[num].Engine.Path.Equals(processInfo[1 - num].Engine.Path) && processInfo[num].Engine.Suffix.Equals(processInfo[1 - num].Engine.Suffix))
                                 {
                                     senteNameLabel.Text = processInfo[num].Engine.NameWithSuffix;
                                     seriesInfo.SenteName = processInfo[num].Engine.NameWithSuffix;

@@ -174,12 +174,12 @@ namespace Shogidokoro
             foreach (Engine engine in engineList)
             {
                 if (gauntletEngine == null ||
-                    !gauntletEngine.Path.Equals(engine.Path))
+                    !gauntletEngine.Path.Equals(engine.Path) || !gauntletEngine.Suffix.Equals(engine.Suffix))
                 {
                     bool isParticipant = false;
                     foreach (string path in tournamentPref.ParticipantPathList)
                     {
-                        if (path.Equals(engine.Path))
+                        if (path.Equals(engine.Path) && participantList.FindAll(p => p.Path.Equals(path)).Count < tournamentPref.ParticipantPathList.FindAll(p => p.Equals(path)).Count)
                         {
                             isParticipant = true;
                             break;
@@ -200,7 +200,7 @@ namespace Shogidokoro
             {
                 foreach (Engine engine in participantList)
                 {
-                    if (engine.Path.Equals(path))
+                    if (engine.Path.Equals(path) && !participantEngineList.Contains(engine))
                     {
                         participantEngineListBox.Items.Add(engine.NameWithSuffix);
                         participantEngineList.Add(engine);
@@ -378,7 +378,7 @@ namespace Shogidokoro
             gauntletEngine = engineList[engineComboBox.SelectedIndex];
             DeleteEngineFromList(availableEngineList, gauntletEngine);
             DeleteEngineFromList(participantEngineList, gauntletEngine);
-            if (File.Exists(oldEngine.Path) && !gauntletEngine.Path.Equals(oldEngine.Path))
+            if (File.Exists(oldEngine.Path) && (!gauntletEngine.Path.Equals(oldEngine.Path) || !gauntletEngine.Suffix.Equals(oldEngine.Suffix)))
             {
                 availableEngineList.Add(oldEngine);
             }
@@ -392,7 +392,7 @@ namespace Shogidokoro
             int deleteIndex = -1;
             for (int i = 0; i < list.Count; i++)
             {
-                if (list[i].Path.Equals(deleteEngine.Path))
+                if (list[i].Path.Equals(deleteEngine.Path) && list[i].Suffix.Equals(deleteEngine.Suffix))
                 {
                     list.RemoveAt(i);
                     deleteIndex = i;

@@ -239,7 +239,7 @@ namespace Shogidokoro {
                         }
                         networkInfo.Status = NetworkStatus.Playing;
                         SetBoardMode(BoardMode.Match);
-                        ClearNameAndTimeInfo();
+                        ClearNameAndTimeInfo(false);
                         SendToNetwork("START");
                         StartByoTimer();
                         matchInfo.StartTime = DateTime.Now;
@@ -279,7 +279,7 @@ namespace Shogidokoro {
                 networkInfo.Status = NetworkStatus.Playing;
                 SetBoardMode(BoardMode.Match);
                 SetSeriesLabel(false);
-                ClearNameAndTimeInfo();
+                ClearNameAndTimeInfo(false);
                 if (matchInfo.MatchType == MatchType.HumanToNetwork) {
                     if (matchInfo.GotePlayerType == PlayerType.Human && isBoardViewRotated == false ||
                         matchInfo.SentePlayerType == PlayerType.Human && isBoardViewRotated == true) {
