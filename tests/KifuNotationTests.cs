@@ -133,6 +133,26 @@ namespace Shogidokoro.Tests
         }
 
         [Fact]
+        public void IllegalActionKeepsItsWinnerInKIFAndKI2()
+        {
+            // 2手目の後（先手の手番）: "-" は手番でない後手の反則行為で先手の勝ち、"+" は手番の先手の反則行為で後手の勝ち
+            foreach (string sign in new[] { "-", "+" })
+            {
+                Kifu csa = Read(KifuType.CSA, "V2.2\nN+A\nN-B\nPI\n+\n+7776FU\n-3334FU\n%" + sign + "ILLEGAL_ACTION\n");
+                foreach (KifuType kifuType in new[] { KifuType.CSA, KifuType.KIF, KifuType.KI2 })
+                {
+                    Kifu read = kifuType == KifuType.CSA ? csa : Read(kifuType, Write(csa, kifuType));
+                    read.GetKifuContent(out List<KifuInfo> infoList, out _, out _);
+                    Te te = infoList[0].MoveList.Last();
+                    // MainForm.SetGameEndInfo と同じ: 反則行為は手番の側の勝ち、反則手は手番の側の負け
+                    bool senteWins = te.IsSente == (te.NullMoveType == NullMoveType.ILLEGAL_ACTION);
+                    Assert.Equal(sign == "-" ? NullMoveType.ILLEGAL_ACTION : NullMoveType.ILLEGAL_MOVE, te.NullMoveType);
+                    Assert.Equal(sign == "-", senteWins);
+                }
+            }
+        }
+
+        [Fact]
         public void KI2WithDisambiguationAndCommentRoundTrips()
         {
             // ▲５八金右は４九の金、△４五角は持駒の角を打つ手

@@ -583,7 +583,7 @@ namespace Shogidokoro
                 case NullMoveType.TIME_UP: return "切れ負け";
                 case NullMoveType.ILLEGAL_MOVE: return "反則負け";
                 case NullMoveType.JISHOGI: return "持将棋";
-                case NullMoveType.ILLEGAL_ACTION: return "反則負け";
+                case NullMoveType.ILLEGAL_ACTION: return "反則勝ち";
                 default: return "中断";
             }
         }
@@ -595,7 +595,8 @@ namespace Shogidokoro
             if (name.StartsWith("投了")) return NullMoveType.TORYO;
             if (name.StartsWith("千日手")) return NullMoveType.SENNICHITE;
             if (name.StartsWith("切れ負け") || name.StartsWith("時間切れ")) return NullMoveType.TIME_UP;
-            if (name.StartsWith("反則負け") || name.StartsWith("反則勝ち")) return NullMoveType.ILLEGAL_MOVE;
+            if (name.StartsWith("反則負け")) return NullMoveType.ILLEGAL_MOVE;
+            if (name.StartsWith("反則勝ち")) return NullMoveType.ILLEGAL_ACTION;
             if (name.StartsWith("持将棋") || name.StartsWith("入玉勝ち")) return NullMoveType.JISHOGI;
             return NullMoveType.NotNullMove;
         }
@@ -610,7 +611,7 @@ namespace Shogidokoro
                 case NullMoveType.TIME_UP: return "%TIME_UP";
                 case NullMoveType.ILLEGAL_MOVE: return "%ILLEGAL_MOVE";
                 case NullMoveType.JISHOGI: return "%JISHOGI";
-                case NullMoveType.ILLEGAL_ACTION: return "%" + te.CSATebanSign() + "ILLEGAL_ACTION";
+                case NullMoveType.ILLEGAL_ACTION: return "%" + (te.IsSente ? "-" : "+") + "ILLEGAL_ACTION"; // 反則行為は手番でない側
                 default: return "%CHUDAN";
             }
         }
@@ -661,8 +662,8 @@ namespace Shogidokoro
                 case NullMoveType.SENNICHITE: return s + "千日手";
                 case NullMoveType.JISHOGI: return s + "持将棋";
                 case NullMoveType.TIME_UP: return s + "時間切れにより" + winner + "の勝ち";
-                case NullMoveType.ILLEGAL_MOVE:
-                case NullMoveType.ILLEGAL_ACTION: return s + loser + "の反則負け";
+                case NullMoveType.ILLEGAL_MOVE: return s + loser + "の反則負け";
+                case NullMoveType.ILLEGAL_ACTION: return s + loser + "の反則勝ち"; // 手番の側の勝ち
                 default: return s + "中断";
             }
         }
@@ -683,6 +684,7 @@ namespace Shogidokoro
             else if (line.Contains("千日手")) type = NullMoveType.SENNICHITE;
             else if (line.Contains("持将棋")) type = NullMoveType.JISHOGI;
             else if (line.Contains("時間切れ") || line.Contains("切れ負け")) type = NullMoveType.TIME_UP;
+            else if (line.Contains("反則勝ち")) type = NullMoveType.ILLEGAL_ACTION;
             else if (line.Contains("反則")) type = NullMoveType.ILLEGAL_MOVE;
             else if (line.Contains("詰み")) type = NullMoveType.TSUMI;
             else if (line.Contains("勝ち")) type = NullMoveType.TORYO;
@@ -911,12 +913,12 @@ namespace Shogidokoro
                 case "%ILLEGAL_MOVE": type = NullMoveType.ILLEGAL_MOVE; break;
                 case "%JISHOGI":
                 case "%KACHI": type = NullMoveType.JISHOGI; break;
-                case "%ILLEGAL_ACTION": type = NullMoveType.ILLEGAL_ACTION; break;
+                case "%ILLEGAL_ACTION": type = which == turn ? NullMoveType.ILLEGAL_MOVE : NullMoveType.ILLEGAL_ACTION; break; // 手番の側の反則行為は反則負け
                 default: return null;
             }
 
             ParseCSATime(items, ref time);
-            return new Te(type, which);
+            return new Te(type, turn);
         }
 
         private static void ParseCSATime(string[] items, ref int time)
