@@ -194,7 +194,6 @@ namespace Shogidokoro
                 if (process != null && !process.HasExited)
                 {
                     process.Kill();
-                    process.WaitForExit();
                 }
             }
             catch (Exception)

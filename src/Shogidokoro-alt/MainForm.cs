@@ -283,7 +283,7 @@ namespace Shogidokoro
 
 		private void DataReceivedHandler1(object sender, DataReceivedEventArgs e)
 		{
-			if (!string.IsNullOrEmpty(e.Data))
+			if (!string.IsNullOrEmpty(e.Data) && !mainFormClosed)
 			{
 				this.Invoke(new ReceiveFromProcessDelegate(ReceiveFromProcess), e.Data, 0);
 			}
@@ -291,7 +291,7 @@ namespace Shogidokoro
 
 		private void DataReceivedHandler2(object sender, DataReceivedEventArgs e)
 		{
-			if (!string.IsNullOrEmpty(e.Data))
+			if (!string.IsNullOrEmpty(e.Data) && !mainFormClosed)
 			{
 				this.Invoke(new ReceiveFromProcessDelegate(ReceiveFromProcess), e.Data, 1);
 			}
