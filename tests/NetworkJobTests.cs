@@ -16,37 +16,10 @@ namespace Shogidokoro.Tests
 {
     // サーバ対局 (CSA の代役サーバ)、直接対局、連続対局 (リーグ戦) を MainForm のメニューから行う
     // 設定ファイル (Application.StartupPath の XML) を書き換えるので、前後で退避・復元する
-    public class NetworkJobTests : IDisposable
+    public class NetworkJobTests : PrefFilesRestored
     {
         const string FairyStockfish = "/usr/games/fairy-stockfish";
         const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
-        static readonly string[] prefFiles = { "Shogidokoro.xml", "Engine.xml", "GameResult.xml" };
-        readonly Dictionary<string, byte[]> savedFiles = new Dictionary<string, byte[]>();
-
-        public NetworkJobTests()
-        {
-            foreach (string name in prefFiles)
-            {
-                string path = Path.Combine(Application.StartupPath, name);
-                if (File.Exists(path))
-                {
-                    savedFiles[name] = File.ReadAllBytes(path);
-                    File.Delete(path);
-                }
-            }
-        }
-
-        public void Dispose()
-        {
-            foreach (string name in prefFiles)
-            {
-                string path = Path.Combine(Application.StartupPath, name);
-                if (savedFiles.ContainsKey(name))
-                    File.WriteAllBytes(path, savedFiles[name]);
-                else if (File.Exists(path))
-                    File.Delete(path);
-            }
-        }
 
         static T Get<T>(object obj, string name)
         {

@@ -13,36 +13,8 @@ using Xunit;
 namespace Shogidokoro.Tests
 {
     // 設定ファイル (Application.StartupPath の XML) を書き換えるので、前後で退避・復元する
-    public class PrefsJobTests : IDisposable
+    public class PrefsJobTests : PrefFilesRestored
     {
-        static readonly string[] prefFiles = { "Shogidokoro.xml", "Engine.xml", "GameResult.xml" };
-        readonly Dictionary<string, byte[]> savedFiles = new Dictionary<string, byte[]>();
-
-        public PrefsJobTests()
-        {
-            foreach (string name in prefFiles)
-            {
-                string path = Path.Combine(Application.StartupPath, name);
-                if (File.Exists(path))
-                {
-                    savedFiles[name] = File.ReadAllBytes(path);
-                    File.Delete(path);
-                }
-            }
-        }
-
-        public void Dispose()
-        {
-            foreach (string name in prefFiles)
-            {
-                string path = Path.Combine(Application.StartupPath, name);
-                if (savedFiles.ContainsKey(name))
-                    File.WriteAllBytes(path, savedFiles[name]);
-                else if (File.Exists(path))
-                    File.Delete(path);
-            }
-        }
-
         static T Get<T>(object obj, string name)
         {
             return (T)obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
