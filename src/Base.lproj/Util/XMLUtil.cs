@@ -548,7 +548,7 @@ namespace ShogidokoroMac
                 boardScaleNum = mainViewController.boardScaleNum;
                 graphSplitDistance = mainViewController.GetGraphSplitDistance();
             }
-            string str = string.Format("{0},{1},{2},{3}", window.Frame.Location.X, window.Frame.Location.Y, window.Frame.Width, window.Frame.Height);
+            string str = string.Format("{0},{1},{2},{3}", (int)window.Frame.Location.X, (int)window.Frame.Location.Y, (int)window.Frame.Width, (int)window.Frame.Height);
             AppendElementAndText(doc, element, "mainWindowFrame", str);
             AppendElementAndText(doc, element, "mainWindowStatus", ((int)viewPref.MainWindowStatus).ToString());
             AppendElementAndText(doc, element, "nameTimePanelWidth", nameTimePanelWidth.ToString());
@@ -567,7 +567,7 @@ namespace ShogidokoroMac
                     debugWindow.IsZoomed = false;
                 }
             }
-            string debugWindowFrame = string.Format("{0},{1},{2},{3}", debugWindow.Frame.Location.X, debugWindow.Frame.Location.Y, debugWindow.Frame.Width, debugWindow.Frame.Height);
+            string debugWindowFrame = string.Format("{0},{1},{2},{3}", (int)debugWindow.Frame.Location.X, (int)debugWindow.Frame.Location.Y, (int)debugWindow.Frame.Width, (int)debugWindow.Frame.Height);
             AppendElementAndText(doc, element, "debugWindowFrame", debugWindowFrame);
 
             AppKit.NSWindow tournamentWindow = mainViewController.tournamentResultWindowController.Window;
@@ -578,7 +578,7 @@ namespace ShogidokoroMac
                     tournamentWindow.IsZoomed = false;
                 }
             }
-            string tournamentWindowFrame = string.Format("{0},{1},{2},{3}", tournamentWindow.Frame.Location.X, tournamentWindow.Frame.Location.Y, tournamentWindow.Frame.Width, tournamentWindow.Frame.Height);
+            string tournamentWindowFrame = string.Format("{0},{1},{2},{3}", (int)tournamentWindow.Frame.Location.X, (int)tournamentWindow.Frame.Location.Y, (int)tournamentWindow.Frame.Width, (int)tournamentWindow.Frame.Height);
             AppendElementAndText(doc, element, "tournamentWindowFrame", tournamentWindowFrame);
 
             AppKit.NSWindow analyzeGameResultWindow = mainViewController.analyzeGameResultWindowController.Window;
@@ -589,7 +589,7 @@ namespace ShogidokoroMac
                     analyzeGameResultWindow.IsZoomed = false;
                 }
             }
-            string analyzeGameResultWindowFrame = string.Format("{0},{1},{2},{3}", analyzeGameResultWindow.Frame.Location.X, analyzeGameResultWindow.Frame.Location.Y, analyzeGameResultWindow.Frame.Width, analyzeGameResultWindow.Frame.Height);
+            string analyzeGameResultWindowFrame = string.Format("{0},{1},{2},{3}", (int)analyzeGameResultWindow.Frame.Location.X, (int)analyzeGameResultWindow.Frame.Location.Y, (int)analyzeGameResultWindow.Frame.Width, (int)analyzeGameResultWindow.Frame.Height);
             AppendElementAndText(doc, element, "analyzeGameWindowFrame", analyzeGameResultWindowFrame);
             AppendElementAndText(doc, element, "analyzeGraphSplitDistance", mainViewController.analyzeGameResultViewController.GetGraphSplitDistance().ToString());
 
@@ -597,7 +597,7 @@ namespace ShogidokoroMac
             if (gameResultWindow.IsZoomed) {
                 gameResultWindow.IsZoomed = false;
             }
-            string gameResultWindowFrame = string.Format("{0},{1},{2},{3}", gameResultWindow.Frame.Location.X, gameResultWindow.Frame.Location.Y, gameResultWindow.Frame.Width, gameResultWindow.Frame.Height);
+            string gameResultWindowFrame = string.Format("{0},{1},{2},{3}", (int)gameResultWindow.Frame.Location.X, (int)gameResultWindow.Frame.Location.Y, (int)gameResultWindow.Frame.Width, (int)gameResultWindow.Frame.Height);
             AppendElementAndText(doc, element, "gameResultWindowFrame", gameResultWindowFrame);
 
             AppendElementAndText(doc, element, "isGameResultAscend", viewPref.IsGameResultAscend.ToString());
