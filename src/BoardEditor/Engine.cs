@@ -50,6 +50,7 @@ namespace Shogidokoro
 		{
 			Path = path;
 			Suffix = "";
+			USIOptionList = new List<USIOption>();
 		}
 
 		/// <summary>
@@ -61,6 +62,7 @@ namespace Shogidokoro
 		{
 			Path = path;
 			Suffix = suffix;
+			USIOptionList = new List<USIOption>();
 		}
 
 		/// <summary>
