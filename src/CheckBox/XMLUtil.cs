@@ -1430,6 +1430,7 @@ namespace Shogidokoro
             }
             catch(Exception)
             {
+                throw;
             }
         }
 
@@ -1449,7 +1450,7 @@ namespace Shogidokoro
                 XmlElement analysisInfoElem = AppendElement(doc, analysisInfoListElem, "analysisInfo");
                 AppendElementAndText(doc, analysisInfoElem, "move", gameAnalysisInfo.MoveStr);
                 AppendElementAndText(doc, analysisInfoElem, "score", gameAnalysisInfo.ScoreStr);
-                if (!gameAnalysisInfo.BoundStr.Equals(""))
+                if (!string.IsNullOrEmpty(gameAnalysisInfo.BoundStr))
                 {
                     AppendElementAndText(doc, analysisInfoElem, "bound", gameAnalysisInfo.BoundStr);
                 }
