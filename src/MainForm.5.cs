@@ -243,14 +243,18 @@ namespace Shogidokoro
                 tcpListener = null;
 
                 //ライターとリーダーでデータの交換ができるかぎり、交換を続けます。
-                while (true)
+                while (!clientReader.EndOfStream)
                 {
                     ProcessMessage(clientReader);
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             { 
-                //今は何もしない
+                //フォームが閉じていなければ、受信処理にエラーを伝えます。
+                if (!mainFormClosed)
+                {
+                    this.Invoke(new ReceiveFromNetworkDelegate(ReceiveFromNetwork), e.Message);
+                }
             }
         }
 
@@ -342,7 +346,7 @@ namespace Shogidokoro
             {
                 while (true)
                 {
-                    if (clientReader == null)
+                    if (clientReader == null || clientReader.EndOfStream)
                     {
                         break;
                     }
