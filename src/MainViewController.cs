@@ -435,7 +435,7 @@ namespace ShogidokoroApple
 
 		public Te GetPrevTe()
 		{
-			if(tesu > 1 && tesu < moveList.Count) {
+			if(tesu > 1 && tesu <= moveList.Count) {
 				return moveList[tesu-2];
 			}
 			return null;

@@ -590,7 +590,7 @@ namespace ShogidokoroMac.Base.lproj
 		#region GetPrevTe()
 		public Te GetPrevTe()
 		{
-			if (tesu > 1 && tesu < moveList.Count)
+			if (tesu > 1 && tesu <= moveList.Count)
 			{
 				return moveList[tesu - 2];
 			}
