@@ -52,7 +52,7 @@ namespace Shogidokoro {
                 string s = string.Format("{0}: text/", Path.GetFileName(enginePath));
                 if (output != null && output.IndexOf(s) != -1) {
                     process.StartInfo.FileName = "/bin/bash";
-                    process.StartInfo.Arguments = Path.GetFileName(enginePath);
+                    process.StartInfo.Arguments = string.Format("\"{0}\"", Path.GetFileName(enginePath));
                 }
             }
 
