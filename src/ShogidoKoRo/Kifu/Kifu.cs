@@ -1549,7 +1549,7 @@ namespace Shogidokoro
 
                 if (!MoveUtil.IsMoveValid(te, this.possibleMoveArray, this.possibleMoves))
                 {
-                    if (retry || this.moveList.Count > 0)
+                    if (retry || this.moveList.Count > 0 || prevK == null)
                     {
                         break;
                     }

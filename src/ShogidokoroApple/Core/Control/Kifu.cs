@@ -1688,7 +1688,7 @@ namespace ShogidokoroApple
                 }
                 if (!MoveUtil.IsMoveValid(te, possibleMoveArray, possibleMoves))
                 {
-                    if (isVarLost || moveList.Count > 0)
+                    if (isVarLost || moveList.Count > 0 || prevK == null)
                     {
                         break;
                     }
