@@ -129,10 +129,12 @@ namespace ShogidokoroApple
                 tcpListener.Stop();
                 tcpListener = null;
 
-                while (true)
+                StreamReader reader = clientReader;
+                while (!reader.EndOfStream)
                 {
-                    ProcessMessage(clientReader);
+                    ProcessMessage(reader);
                 }
+                ProcessMessage(reader);
             }
             catch (Exception)
             {
@@ -204,14 +206,11 @@ namespace ShogidokoroApple
         {
             try
             {
-                while (true)
+                while (clientReader != null && !clientReader.EndOfStream)
                 {
-                    if (clientReader == null)
-                    {
-                        break;
-                    }
                     ProcessMessage(clientReader);
                 }
+                ProcessMessage(clientReader);
             }
             catch (Exception)
             {
