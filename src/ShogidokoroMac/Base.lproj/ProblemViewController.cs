@@ -349,7 +349,15 @@ namespace ShogidokoroMac.Base.lproj
 				return;
 			}
 
-			Adopt ();
+			try {
+				Adopt ();
+			} catch (UnauthorizedAccessException ex) {
+				AlertUtil.ShowWarning (Resources.Warning, ex.Message);
+				return;
+			} catch (IOException ex) {
+				AlertUtil.ShowWarning (Resources.Warning, ex.Message);
+				return;
+			}
 			NSApplication.SharedApplication.StopModalWithCode (1);
 		}
 

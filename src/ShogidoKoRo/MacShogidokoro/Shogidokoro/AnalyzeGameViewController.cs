@@ -184,7 +184,15 @@ namespace ShogidokoroMac.Base.lproj
 			if (!IsValid ()) {
 				return;
 			}
-			Adopt ();
+			try {
+				Adopt ();
+			} catch (UnauthorizedAccessException ex) {
+				AlertUtil.ShowWarning (Properties.Resources.Warning, ex.Message);
+				return;
+			} catch (IOException ex) {
+				AlertUtil.ShowWarning (Properties.Resources.Warning, ex.Message);
+				return;
+			}
 			NSApplication.SharedApplication.StopModalWithCode (1);
 		}
 
@@ -211,7 +219,15 @@ namespace ShogidokoroMac.Base.lproj
 			if (!IsValid ()) {
 				return;
 			}
-			Adopt ();
+			try {
+				Adopt ();
+			} catch (UnauthorizedAccessException ex) {
+				AlertUtil.ShowWarning (Properties.Resources.Warning, ex.Message);
+				return;
+			} catch (IOException ex) {
+				AlertUtil.ShowWarning (Properties.Resources.Warning, ex.Message);
+				return;
+			}
 			NSApplication.SharedApplication.StopModalWithCode (3);
 		}
 		#endregion
