@@ -578,7 +578,7 @@ namespace ShogidokoroApple
                 graphSplitDistance = mainViewController.GetGraphSplitDistance();
             }
             string mainFrameRect = string.Format("{0},{1},{2},{3}",
-                wnd.Frame.Location.X, wnd.Frame.Location.Y, wnd.Frame.Width, wnd.Frame.Height);
+                (int)wnd.Frame.Location.X, (int)wnd.Frame.Location.Y, (int)wnd.Frame.Width, (int)wnd.Frame.Height);
             AppendElementAndText(doc, topNode, "mainWindowFrame", mainFrameRect);
             AppendElementAndText(doc, topNode, "mainWindowStatus", ((int)viewPref.MainWindowStatus).ToString());
             AppendElementAndText(doc, topNode, "nameTimePanelWidth", nameTimePanelWidth.ToString());
@@ -603,7 +603,7 @@ namespace ShogidokoroApple
                 }
             }
             string debugFrameRect = string.Format("{0},{1},{2},{3}",
-                debugWnd.Frame.Location.X, debugWnd.Frame.Location.Y, debugWnd.Frame.Width, debugWnd.Frame.Height);
+                (int)debugWnd.Frame.Location.X, (int)debugWnd.Frame.Location.Y, (int)debugWnd.Frame.Width, (int)debugWnd.Frame.Height);
             AppendElementAndText(doc, topNode, "debugWindowFrame", debugFrameRect);
 
             var tournamentResultWnd = mainViewController.tournamentResultWindowController.Window;
@@ -619,7 +619,7 @@ namespace ShogidokoroApple
                 }
             }
             string tournamentFrameRect = string.Format("{0},{1},{2},{3}",
-                tournamentResultWnd.Frame.Location.X, tournamentResultWnd.Frame.Location.Y, tournamentResultWnd.Frame.Width, tournamentResultWnd.Frame.Height);
+                (int)tournamentResultWnd.Frame.Location.X, (int)tournamentResultWnd.Frame.Location.Y, (int)tournamentResultWnd.Frame.Width, (int)tournamentResultWnd.Frame.Height);
             AppendElementAndText(doc, topNode, "tournamentWindowFrame", tournamentFrameRect);
 
             var analyzeGameWnd = mainViewController.analyzeGameResultWindowController.Window;
@@ -635,7 +635,7 @@ namespace ShogidokoroApple
                 }
             }
             string analyzeGameFrameRect = string.Format("{0},{1},{2},{3}",
-                analyzeGameWnd.Frame.Location.X, analyzeGameWnd.Frame.Location.Y, analyzeGameWnd.Frame.Width, analyzeGameWnd.Frame.Height);
+                (int)analyzeGameWnd.Frame.Location.X, (int)analyzeGameWnd.Frame.Location.Y, (int)analyzeGameWnd.Frame.Width, (int)analyzeGameWnd.Frame.Height);
             AppendElementAndText(doc, topNode, "analyzeGameWindowFrame", analyzeGameFrameRect);
             AppendElementAndText(doc, topNode, "analyzeGraphSplitDistance", mainViewController.analyzeGameResultViewController.GetGraphSplitDistance().ToString());
 
@@ -645,7 +645,7 @@ namespace ShogidokoroApple
                 gameResultWnd.IsZoomed = false;
             }
             string gameResultFrameRect = string.Format("{0},{1},{2},{3}",
-                gameResultWnd.Frame.Location.X, gameResultWnd.Frame.Location.Y, gameResultWnd.Frame.Width, gameResultWnd.Frame.Height);
+                (int)gameResultWnd.Frame.Location.X, (int)gameResultWnd.Frame.Location.Y, (int)gameResultWnd.Frame.Width, (int)gameResultWnd.Frame.Height);
             AppendElementAndText(doc, topNode, "gameResultWindowFrame", gameResultFrameRect);
             AppendElementAndText(doc, topNode, "isGameResultAscend", viewPref.IsGameResultAscend.ToString());
             AppendElementAndText(doc, topNode, "sortColumn", viewPref.SortColumn.ToString());
