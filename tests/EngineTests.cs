@@ -23,11 +23,11 @@ namespace Shogidokoro.Tests
             "option name BookFile type filename default <empty>",
         };
 
-        static string MakeEngineScript()
+        static string MakeEngineScript(string name = "fake-engine")
         {
             string dir = Path.Combine(Path.GetTempPath(), "engine-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            string path = Path.Combine(dir, "fake-engine");
+            string path = Path.Combine(dir, name);
             string answer = string.Join("", new[] { "id name Fake Engine 1.0", "id author Taro Yamada" }
                 .Concat(OptionLines).Concat(new[] { "usiok" }).Select(l => "echo '" + l + "'; "));
             File.WriteAllText(path, "#!/bin/bash\nwhile read line; do\n case \"$line\" in\n  usi) " + answer +
@@ -125,6 +125,23 @@ namespace Shogidokoro.Tests
                     "setoption name Greeting value good luck",
                     "setoption name BookFile value /tmp/book.db",
                 }, processInfo.GetOptionStrList(true));
+            }
+            Directory.Delete(Path.GetDirectoryName(path), true);
+        }
+
+        // 名前に空白のあるシェルスクリプトのエンジンも起動して登録できる
+        [Fact]
+        public void EngineScriptWithSpaceInNameIsRegistered()
+        {
+            string path = MakeEngineScript("fake engine");
+            var engineList = new List<Engine>();
+            var messages = new List<string>();
+            using (MainForm mainForm = new MainForm())
+            using (EngineManageForm form = new EngineManageForm(engineList))
+            {
+                form.Show();
+                RunWithDialogs(() => form.AddEngine(path), () => messages.Count == 1, null, messages);
+                Assert.Equal(string.Format(Resources.EngineRegistered, "Fake Engine 1.0"), messages[0]);
             }
             Directory.Delete(Path.GetDirectoryName(path), true);
         }

@@ -206,6 +206,9 @@ namespace Shogidokoro.Tests
             // 手番でない側の駒を動かす読み筋は変換しない
             KifuUtil.SFENPvToKIF("2b3a+", pv, prev, out bool processed);
             Assert.False(processed);
+
+            // 前の局面がなく、最初の手が指せない PSN2 の読み筋は変化にしない
+            Assert.False(new Kifu().ReadPSN2PvLine(new Kyokumen(), null, null, "P3c-3d", false));
         }
 
         [Fact]
