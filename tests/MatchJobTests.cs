@@ -11,7 +11,7 @@ using Xunit;
 namespace Shogidokoro.Tests
 {
     /// <summary>
-    /// 対局 (ジョブ6)、エンジン管理と USI オプション (ジョブ7)、対局者名の変更 (ジョブ18) を MainForm から通す
+    /// 対局、エンジン管理と USI オプション、対局者名の変更を MainForm から通す
     /// </summary>
     public class MatchJobTests : PrefFilesRestored
     {

@@ -12,7 +12,7 @@ using Xunit;
 namespace Shogidokoro.Tests
 {
     /// <summary>
-    /// 棋譜を開いて見る (ジョブ2)、保存 (ジョブ3)、コピーと貼り付け (ジョブ4)、棋譜作成モード (ジョブ11) を MainForm から通す
+    /// 棋譜を開いて見る、保存、コピーと貼り付け、棋譜作成モードを MainForm から通す
     /// </summary>
     public class RecordJobTests
     {
