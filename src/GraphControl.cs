@@ -11,8 +11,8 @@ namespace Shogidokoro
     /// </summary>
     public partial class GraphControl : UserControl
     {
-        private const byte WHO8_SENTE = 16;
-        private const byte WHO8_GOTE = 32;
+        private const byte WHO8_SENTE = Koma.SENTE;
+        private const byte WHO8_GOTE = Koma.GOTE;
 
         private const int MOVE_NUMBER_AREA_WIDTH = 21;
 

@@ -344,7 +344,7 @@ namespace Shogidokoro
                     return true;
                 }
                 
-                this.kyokumen.ParseMochigomaKIF(line, (byte)Koma.SENTE);
+                this.kyokumen.ParseMochigomaKIF(line, Koma.SENTE);
 				
 				this.InitializeBoard();
             }
@@ -355,7 +355,7 @@ namespace Shogidokoro
                     return true;
                 }
                 
-                this.kyokumen.ParseMochigomaKIF(line, (byte)Koma.GOTE);
+                this.kyokumen.ParseMochigomaKIF(line, Koma.GOTE);
             }
             else if (line.StartsWith("手合割："))
             {
@@ -371,31 +371,31 @@ namespace Shogidokoro
                     teaiKyokumen = new Kyokumen();
                 }
                 else if (teai.Equals("香落ち")) {
-                    teaiKyokumen = new Kyokumen(Haichi.Kyoochi, (byte)Koma.GOTE);
+                    teaiKyokumen = new Kyokumen(Haichi.Kyoochi, Koma.GOTE);
                 }
                 else if (teai.Equals("角落ち")) {
-                    teaiKyokumen = new Kyokumen(Haichi.Kakuochi, (byte)Koma.GOTE);
+                    teaiKyokumen = new Kyokumen(Haichi.Kakuochi, Koma.GOTE);
                 }
                 else if (teai.Equals("飛車落ち")) {
-                    teaiKyokumen = new Kyokumen(Haichi.Hishaochi, (byte)Koma.GOTE);
+                    teaiKyokumen = new Kyokumen(Haichi.Hishaochi, Koma.GOTE);
                 }
                 else if (teai.Equals("飛香落ち")) {
-                    teaiKyokumen = new Kyokumen(Haichi.Hikyoochi, (byte)Koma.GOTE);
+                    teaiKyokumen = new Kyokumen(Haichi.Hikyoochi, Koma.GOTE);
                 }
                 else if (teai.Equals("二枚落ち")) {
-                    teaiKyokumen = new Kyokumen(Haichi.Nimaiochi, (byte)Koma.GOTE);
+                    teaiKyokumen = new Kyokumen(Haichi.Nimaiochi, Koma.GOTE);
                 }
                 else if (teai.Equals("四枚落ち")) {
-                    teaiKyokumen = new Kyokumen(Haichi.Yonmaiochi, (byte)Koma.GOTE);
+                    teaiKyokumen = new Kyokumen(Haichi.Yonmaiochi, Koma.GOTE);
                 }
                 else if (teai.Equals("六枚落ち")) {
-                    teaiKyokumen = new Kyokumen(Haichi.Rokumaiochi, (byte)Koma.GOTE);
+                    teaiKyokumen = new Kyokumen(Haichi.Rokumaiochi, Koma.GOTE);
                 }
                 else if (teai.Equals("八枚落ち")) {
-                    teaiKyokumen = new Kyokumen(Haichi.Hachimaiochi, (byte)Koma.GOTE);
+                    teaiKyokumen = new Kyokumen(Haichi.Hachimaiochi, Koma.GOTE);
                 }
                 else if (teai.Equals("十枚落ち")) {
-                    teaiKyokumen = new Kyokumen(Haichi.Jumaiochi, (byte)Koma.GOTE);
+                    teaiKyokumen = new Kyokumen(Haichi.Jumaiochi, Koma.GOTE);
                 }
                 
                 if (teaiKyokumen != null)
@@ -432,11 +432,11 @@ namespace Shogidokoro
 
                 if (line.Equals("後手番") || line.Equals("上手番"))
                 {
-                    this.kyokumen.Turn = (byte)Koma.GOTE;
+                    this.kyokumen.Turn = Koma.GOTE;
                 }
                 else
                 {
-                    this.kyokumen.Turn = (byte)Koma.SENTE;
+                    this.kyokumen.Turn = Koma.SENTE;
                 }
 
                 string prevComment = null;
@@ -610,8 +610,8 @@ namespace Shogidokoro
                     eachMove = line.Substring(curIndex);
                 }
 
-                if ((this.kyokumen.Turn == (byte)Koma.SENTE && eachMove.StartsWith("△"))
-                    || (this.kyokumen.Turn == (byte)Koma.GOTE && eachMove.StartsWith("▲")))
+                if ((this.kyokumen.Turn == Koma.SENTE && eachMove.StartsWith("△"))
+                    || (this.kyokumen.Turn == Koma.GOTE && eachMove.StartsWith("▲")))
                 {
                     //棋譜解析の変化でなければ直前のコンピューターの手を戻してリトライ
                     if (this.moveList.Count > 0 || prevK == null)
@@ -1035,11 +1035,11 @@ namespace Shogidokoro
 
                     if (line.StartsWith("P+"))
                     {
-                        this.kyokumen.ParseMochigomaCSA(line, (byte)Koma.SENTE);
+                        this.kyokumen.ParseMochigomaCSA(line, Koma.SENTE);
                     }
                     else if (line.StartsWith("P-"))
                     {
-                        this.kyokumen.ParseMochigomaCSA(line, (byte)Koma.GOTE);
+                        this.kyokumen.ParseMochigomaCSA(line, Koma.GOTE);
                     }
                     else
                     {
@@ -1060,7 +1060,7 @@ namespace Shogidokoro
                 {
                     if (this.moveList.Count == 0)
                     {
-                        this.kyokumen.Turn = line.Equals("+") ? (byte)Koma.SENTE : (byte)Koma.GOTE;
+                        this.kyokumen.Turn = line.Equals("+") ? Koma.SENTE : Koma.GOTE;
                         this.InitializeBoard();
                     }
                 }
@@ -1074,7 +1074,7 @@ namespace Shogidokoro
                     if (this.kyokumenList.Count == 0)
                     {
                         this.kyokumen.Turn = line.StartsWith("+")
-                            ? (byte)Koma.SENTE : (byte)Koma.GOTE;
+                            ? Koma.SENTE : Koma.GOTE;
 
                         this.InitializeBoard();
                     }
