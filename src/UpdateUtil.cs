@@ -142,54 +142,54 @@ namespace Shogidokoro {
 			var currentExe = Path.Combine(Application.StartupPath, "Shogidokoro.exe");
 			var batPath = Path.Combine(Path.GetDirectoryName(extractDirPath), batFile);
 			var currentExeName = Path.GetFileName(Application.ExecutablePath);
-			var arg1 = "";
+			var batText = "";
 
-			arg1 += "@echo off" + Environment.NewLine;
+			batText += "@echo off" + Environment.NewLine;
 			var text = "Failed to update Shogidokoro.";
-			var aerrormsg = "Change the locale setting of Windows to Japanese.";
-			arg1 += $"if not exist \"{Application.StartupPath}\" (" + Environment.NewLine;
-			arg1 += $"\techo MsgBox \"{text}\" ^& vbCrLf ^& \"{aerrormsg}\", vbCritical, \"Error\" > {msgvbs} & {msgvbs}" + Environment.NewLine;
-			arg1 += ") else (" + Environment.NewLine;
-			arg1 += "\ttimeout /t 1 /nobreak > nul" + Environment.NewLine;
-			arg1 += $"\tmove /y {updateExe} \"{Application.StartupPath}\"" + Environment.NewLine;
-			arg1 += $"\trd /s /q \"{currentJaDir}\"" + Environment.NewLine;
+			var errorMsg = "Change the locale setting of Windows to Japanese.";
+			batText += $"if not exist \"{Application.StartupPath}\" (" + Environment.NewLine;
+			batText += $"\techo MsgBox \"{text}\" ^& vbCrLf ^& \"{errorMsg}\", vbCritical, \"Error\" > {msgvbs} & {msgvbs}" + Environment.NewLine;
+			batText += ") else (" + Environment.NewLine;
+			batText += "\ttimeout /t 1 /nobreak > nul" + Environment.NewLine;
+			batText += $"\tmove /y {updateExe} \"{Application.StartupPath}\"" + Environment.NewLine;
+			batText += $"\trd /s /q \"{currentJaDir}\"" + Environment.NewLine;
 			if (Application.StartupPath.StartsWith(@"C:")) {
-				arg1 += $"\tmove /y {updateJaDir} \"{Application.StartupPath}\"" + Environment.NewLine;
+				batText += $"\tmove /y {updateJaDir} \"{Application.StartupPath}\"" + Environment.NewLine;
 			}
 			else {
-				arg1 += $"\tmd \"{currentJaDir}\"" + Environment.NewLine;
-				arg1 += $"\tmove /y {updateJaResources} \"{currentJaDir}\"" + Environment.NewLine;
-				arg1 += $"\trd {updateJaDir}" + Environment.NewLine;
+				batText += $"\tmd \"{currentJaDir}\"" + Environment.NewLine;
+				batText += $"\tmove /y {updateJaResources} \"{currentJaDir}\"" + Environment.NewLine;
+				batText += $"\trd {updateJaDir}" + Environment.NewLine;
 			}
 			if (Encoding.Default.WebName.Equals("shift_jis")) {
-				arg1 += $"\tmove /y {updateRead} \"{Application.StartupPath}\"" + Environment.NewLine;
+				batText += $"\tmove /y {updateRead} \"{Application.StartupPath}\"" + Environment.NewLine;
 			}
-			arg1 += $"\tif exist {updateExe} (" + Environment.NewLine;
-			arg1 += $"\t\techo MsgBox \"{Properties.Resources.FailedToUpdate}\", vbCritical, \"{Properties.Resources.Error}\" > {msgvbs} & {msgvbs}" + Environment.NewLine;
-			arg1 += $"\t) else if exist {updateJaDir} (" + Environment.NewLine;
-			arg1 += $"\t\techo MsgBox \"{Properties.Resources.FailedToUpdate}\", vbCritical, \"{Properties.Resources.Error}\" > {msgvbs} & {msgvbs}" + Environment.NewLine;
-			arg1 += "\t) else (" + Environment.NewLine;
+			batText += $"\tif exist {updateExe} (" + Environment.NewLine;
+			batText += $"\t\techo MsgBox \"{Properties.Resources.FailedToUpdate}\", vbCritical, \"{Properties.Resources.Error}\" > {msgvbs} & {msgvbs}" + Environment.NewLine;
+			batText += $"\t) else if exist {updateJaDir} (" + Environment.NewLine;
+			batText += $"\t\techo MsgBox \"{Properties.Resources.FailedToUpdate}\", vbCritical, \"{Properties.Resources.Error}\" > {msgvbs} & {msgvbs}" + Environment.NewLine;
+			batText += "\t) else (" + Environment.NewLine;
 			if (currentExeName.Equals("Shogidokoro.exe") == false) {
-				arg1 += $"\t\tif exist \"{Application.ExecutablePath}\" (" + Environment.NewLine;
-				arg1 += $"\t\t\tdel \"{Application.ExecutablePath}\"" + Environment.NewLine;
+				batText += $"\t\tif exist \"{Application.ExecutablePath}\" (" + Environment.NewLine;
+				batText += $"\t\t\tdel \"{Application.ExecutablePath}\"" + Environment.NewLine;
 				var text2 = string.Format(Properties.Resources.ExeNameChanged, currentExeName);
-				arg1 += $"\t\t\techo MsgBox \"{text2}\", vbInformation, \"{Properties.Resources.Confirm}\" > {msgvbs} & {msgvbs}" + Environment.NewLine;
-				arg1 += "\t\t)" + Environment.NewLine;
+				batText += $"\t\t\techo MsgBox \"{text2}\", vbInformation, \"{Properties.Resources.Confirm}\" > {msgvbs} & {msgvbs}" + Environment.NewLine;
+				batText += "\t\t)" + Environment.NewLine;
 			}
-			arg1 += $"\t\tstart \"\" \"{currentExe}\"" + Environment.NewLine;
-			arg1 += "\t)" + Environment.NewLine;
-			arg1 += ")" + Environment.NewLine;
-			arg1 += $"del {downloadZip}" + Environment.NewLine;
-			arg1 += $"rd /s /q {updateDirName}" + Environment.NewLine;
-			arg1 += $"if exist {msgvbs} (" + Environment.NewLine;
-			arg1 += $"\tdel {msgvbs}" + Environment.NewLine;
-			arg1 += ")" + Environment.NewLine;
-			arg1 += $"del {batFile}" + Environment.NewLine;
+			batText += $"\t\tstart \"\" \"{currentExe}\"" + Environment.NewLine;
+			batText += "\t)" + Environment.NewLine;
+			batText += ")" + Environment.NewLine;
+			batText += $"del {downloadZip}" + Environment.NewLine;
+			batText += $"rd /s /q {updateDirName}" + Environment.NewLine;
+			batText += $"if exist {msgvbs} (" + Environment.NewLine;
+			batText += $"\tdel {msgvbs}" + Environment.NewLine;
+			batText += ")" + Environment.NewLine;
+			batText += $"del {batFile}" + Environment.NewLine;
 			if (Encoding.Default.WebName.Equals("shift_jis")) {
-				File.WriteAllText(batPath, arg1, Encoding.GetEncoding("shift_jis"));
+				File.WriteAllText(batPath, batText, Encoding.GetEncoding("shift_jis"));
 			}
 			else {
-				File.WriteAllText(batPath, arg1);
+				File.WriteAllText(batPath, batText);
 			}
 			return batPath;
 		}
