@@ -165,35 +165,6 @@ namespace Shogidokoro
 		}
 
 		/// <summary>
-		/// フォルダ内のファイル一覧を取得する（読めないフォルダは飛ばす）
-		/// </summary>
-		internal static List<string> EnumerateAccessibleFiles(string path, SearchOption searchOption)
-		{
-			var result = new List<string>();
-			var pending = new Stack<string>();
-			pending.Push(path);
-			while (pending.Count > 0)
-			{
-				string dir = pending.Pop();
-				try
-				{
-					result.AddRange(Directory.GetFiles(dir, "*.*"));
-					if (searchOption == SearchOption.AllDirectories)
-					{
-						foreach (string sub in Directory.GetDirectories(dir))
-						{
-							pending.Push(sub);
-						}
-					}
-				}
-				catch (UnauthorizedAccessException)
-				{
-				}
-			}
-			return result;
-		}
-
-		/// <summary>
 		/// 設定を採用する
 		/// </summary>
 		private void Adopt()
@@ -218,7 +189,7 @@ namespace Shogidokoro
 				if (analyzeGamePref.IsKIF) extensions.Add(".kif");
 				if (analyzeGamePref.IsKI2) extensions.Add(".ki2");
 				if (analyzeGamePref.IsPSN) extensions.Add(".psn");
-				filePathList.AddRange(EnumerateAccessibleFiles(analyzeGamePref.SearchPath, searchOption)
+				filePathList.AddRange(PathUtil.EnumerateAccessibleFiles(analyzeGamePref.SearchPath, searchOption)
 					.Where(s => extensions.Contains(Path.GetExtension(s)))
 					.OrderBy(s => Path.GetDirectoryName(s))
 					.ThenBy(s => s));

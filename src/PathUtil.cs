@@ -77,5 +77,28 @@ namespace Shogidokoro {
             return new Engine();
         }
 
+        /// <summary>
+        /// フォルダ内のファイル一覧を取得する（読めないフォルダは飛ばす）
+        /// </summary>
+        public static List<string> EnumerateAccessibleFiles(string path, System.IO.SearchOption searchOption) {
+            var result = new List<string>();
+            var pending = new Stack<string>();
+            pending.Push(path);
+            while (pending.Count > 0) {
+                string dir = pending.Pop();
+                try {
+                    result.AddRange(System.IO.Directory.GetFiles(dir, "*.*"));
+                    if (searchOption == System.IO.SearchOption.AllDirectories) {
+                        foreach (string sub in System.IO.Directory.GetDirectories(dir)) {
+                            pending.Push(sub);
+                        }
+                    }
+                }
+                catch (System.UnauthorizedAccessException) {
+                }
+            }
+            return result;
+        }
+
     }
 }

@@ -220,7 +220,7 @@ namespace Shogidokoro
 				if (problemPref.IsKI2) extensions.Add(".ki2");
 				if (problemPref.IsBOD) extensions.Add(".bod");
 				if (problemPref.IsPSN) extensions.Add(".psn");
-				filePathList.AddRange(AnalyzeGameForm.EnumerateAccessibleFiles(problemPref.SearchPath, searchOption)
+				filePathList.AddRange(PathUtil.EnumerateAccessibleFiles(problemPref.SearchPath, searchOption)
 					.Where(s => extensions.Contains(Path.GetExtension(s)))
 					.OrderBy(s => Path.GetDirectoryName(s))
 					.ThenBy(s => s));
